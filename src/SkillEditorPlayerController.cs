@@ -1,0 +1,14 @@
+/// <summary>
+/// Every update, every hero tries the debug skill, so it is recast whenever UseSkill allows.
+/// </summary>
+public class SkillEditorPlayerController : PlayerController
+{
+    public override void Update(float deltaTime)
+    {
+        base.Update(deltaTime);
+        for (int i = 0; i < player.HeroList.Count; i++)
+        {
+            player.HeroList[i].UseSkill(TinySkill.SkillEditorEngine.Instance.debug_skill_id);
+        }
+    }
+}
