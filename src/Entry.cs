@@ -1,8 +1,5 @@
 using UnityEngine;
-using DarabonbaTest.Cruo;
 using UnityEngine.SceneManagement;
-using Global;
-using UserBehaviourLogs;
 using UnityEngine.UI;
 
 public class Entry : MonoBehaviour

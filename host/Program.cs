@@ -1,0 +1,95 @@
+// The start: a console program that plays Unity's part. It points the engine stand-in at the built Assets/,
+// creates the boot object with Entry (Unity's first scene), runs frames at real-time pace and reads input
+// commands from stdin or from --script FILE.
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        const float FrameTime = 1f / 60f;
+
+        static readonly Stopwatch s_Clock = Stopwatch.StartNew();
+        static double s_NextFrame;
+
+        public static int Main(string[] args)
+        {
+            TextReader input = Console.In;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--script" && i + 1 < args.Length)
+                    input = new StreamReader(args[++i]);
+            }
+            var commands = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                string line;
+                while ((line = input.ReadLine()) != null)
+                    commands.Add(line);
+                commands.CompleteAdding();
+            });
+            reader.IsBackground = true;
+            reader.Start();
+
+            EngineLoop.SetDataPath(Path.Combine(AppContext.BaseDirectory, "Assets"));
+            new GameObject("Entry").AddComponent<Entry>();
+
+            while (!EngineLoop.QuitRequested)
+            {
+                if (commands.TryTake(out string line))
+                {
+                    if (!Execute(line.Trim()))
+                        break;
+                }
+                else if (commands.IsCompleted)
+                {
+                    break;
+                }
+                else
+                {
+                    RunFrame();
+                }
+            }
+            EngineLoop.SendToAll("OnApplicationQuit");
+            return 0;
+        }
+
+        // Runs one frame and sleeps until its real time has passed.
+        static void RunFrame()
+        {
+            EngineLoop.Frame(FrameTime);
+            s_NextFrame += FrameTime;
+            double ahead = s_NextFrame - s_Clock.Elapsed.TotalSeconds;
+            if (ahead > 0)
+                Thread.Sleep(TimeSpan.FromSeconds(ahead));
+            else if (ahead < -1)
+                s_NextFrame = s_Clock.Elapsed.TotalSeconds;
+        }
+
+        // Carries out one input command; false ends the program.
+        static bool Execute(string line)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#"))
+                return true;
+            switch (words[0])
+            {
+                case "wait":
+                    float seconds = words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+                    for (int frames = Mathf.CeilToInt(seconds / FrameTime); frames > 0 && !EngineLoop.QuitRequested; frames--)
+                        RunFrame();
+                    return true;
+                case "quit":
+                    return false;
+                default:
+                    Console.WriteLine("unknown command: " + line);
+                    return true;
+            }
+        }
+    }
+}
