@@ -4,9 +4,7 @@ using System.Collections.Generic;
 using DG.Tweening;
 using FairyGUI;
 using UnityEngine;
-using DragonX;
 using protobuf;
-using ArrowCurve;
 
 public class FightView : BaseView
 {

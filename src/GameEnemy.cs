@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DG.Tweening;
-using Fighting.Tower;
 using UnityEngine;
 
 /// <summary>

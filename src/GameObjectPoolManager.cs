@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using RCW;
 using UnityEngine;
 #region GameObject缓存池管理器
 /// <summary>

@@ -1,12 +1,5 @@
 using UnityEngine;
-using DarabonbaTest.Cruo;
-using Global;
 using UnityEngine.UI;
-using Series.PB.ResProto;
-using DragonBones;
-using Series;
-using Dification;
-using DOTweenPro.Arbitrary;
 using UnityEngine.Video;
 
 public class BattleDeadAnim : MonoBehaviour

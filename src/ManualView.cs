@@ -1,7 +1,6 @@
 using FairyGUI;
 using UnityEngine;
 using DG.Tweening;
-using Torbedex.Util;
 using protobuf;
 
 /// <summary>

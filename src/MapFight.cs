@@ -4,7 +4,6 @@ using System.Linq;
 using Framework;
 using Framework.FSM;
 using Framework.Singletons;
-using spine;
 using UnityEngine;
 using protobuf;
 using UnityEngine.ResourceManagement.AsyncOperations;

@@ -1,6 +1,5 @@
 using System;
 using FairyGUI;
-using Proto;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,3 @@
-using Google.ProtocolBuffers;
-using ProtobufClient;
 using UnityEngine;
 
 /// <summary>

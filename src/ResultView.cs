@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using FairyGUI;
 using UnityEngine;
 using DG.Tweening;
-using Torbedex.Util;
 
 /// <summary>
 /// Battle result input. strar is the star count (0 means a lost level), time is in seconds, and

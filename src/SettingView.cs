@@ -1,8 +1,6 @@
 using UnityEngine;
 using FairyGUI;
 
-using TinySDK;
-using TinySDK.Utility;
 
 /// <summary>
 /// Settings pop-up. Handlers are added each time the view opens, so this view's lifecycle decides

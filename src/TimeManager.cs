@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FourTeen;
 
 /// <summary>
 /// Process-wide timer hub: keeps a server timestamp that advances with real time between syncs, and

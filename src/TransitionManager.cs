@@ -1,6 +1,4 @@
 using UnityEngine;
-using FourTeen;
-using Globals;
 using FairyGUI;
 
 public class TransitionManager

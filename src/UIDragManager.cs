@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using FourTeen;
-using Globals;
 using Random = UnityEngine.Random;
 using System;
 using FairyGUI;

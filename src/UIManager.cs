@@ -3,20 +3,13 @@ using System.Collections.Generic;
 using System;
 
 using System.Collections;
-using CustomUtils;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using UnityEngine.UI;
 
 
 using UnityEngine.EventSystems;
-using DarabonbaTest.Cruo;
-using Global;
-using Series;
-using Series.PB.ResProto;
-using Interactive;
 
-using Dification;
 
 /// <summary>
 /// Persists across scenes. Instance stays null until Awake has run.

@@ -1,7 +1,4 @@
-using LuaInterface;
 using UnityEngine;
-using Skill;
-using UniRx;
 using UnityEngine.SceneManagement;
 using TinySkill;
 

@@ -1,6 +1,3 @@
-using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
-using Project;
 using TinySkill;
 using UnityEngine;
 

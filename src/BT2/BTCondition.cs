@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BehaviorDesigner.Runtime;
-using BehaviorDesigner.Runtime.Tasks;
 using Fighting.PathFind;
-using Project;
 using TinySkill;
 using UnityEngine;
 using UnityEngine.Events;
