@@ -1,7 +1,6 @@
 using System;
 using TinySkill;
 using UnityEngine;
-using UnityEngine.Serialization;
 
 [Serializable]
 public struct GameEnemySpawnParam

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Video;
 
 public class BattleDeadAnim : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Sirenix.Serialization;
 
 /// <summary>
 /// One cell of a formation; flags come from serialized data, while CenterPos is filled in at

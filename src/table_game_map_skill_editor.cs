@@ -1,4 +1,5 @@
 using UnityEngine;
+using Sirenix.OdinInspector;
 
 /// <summary>
 /// hp and maxhp overwrite the first hero's values. player_id is used for the player and its

@@ -4,7 +4,6 @@ using System.Linq;
 using Fighting.PathFind;
 using TinySkill;
 using UnityEngine;
-using UnityEngine.Events;
 
 namespace BT2
 {

@@ -1,8 +1,9 @@
-// Stand-in for UnityEngine.UI.Text and its bases (Unity UI): a text component that keeps its string.
+// Stand-in for UnityEngine.UI.Graphic, MaskableGraphic and Text (Unity UI): UI components that keep their state; nothing is drawn.
 namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
+        public bool raycastTarget { get; set; } = true;
     }
 
     public class MaskableGraphic : Graphic
@@ -11,6 +12,6 @@ namespace UnityEngine.UI
 
     public class Text : MaskableGraphic
     {
-        public virtual string text { get; set; }
+        public string text { get; set; }
     }
 }

@@ -56,6 +56,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
+        OSXEditor = 0,
         OSXPlayer = 1,
         WindowsPlayer = 2,
         IPhonePlayer = 8,

@@ -30,6 +30,9 @@ namespace UnityEngine
 
         public static bool QuitRequested { get; internal set; }
 
+        // Per-frame work of other stand-ins (asset loads, tweens): runs right after every MonoBehaviour's Update.
+        internal static event Action Updated;
+
         // What a scene holds: the host registers a builder that creates its objects when the scene loads.
         public static void RegisterScene(string name, Action build)
         {
@@ -55,6 +58,7 @@ namespace UnityEngine
         public static void Frame(float deltaTime)
         {
             Time.Advance(deltaTime);
+            Input.NextFrame();
             if (s_PendingScene != null)
                 DoLoadScene();
             foreach (MonoBehaviour mb in Behaviours())
@@ -70,13 +74,22 @@ namespace UnityEngine
                 if (mb.m_Started && mb.isActiveAndEnabled)
                     Send(mb, "Update");
             }
+            Updated?.Invoke();
             RunInvokes();
             RunCoroutines(false);
+            Animator.UpdateAll(Time.deltaTime);
             foreach (MonoBehaviour mb in Behaviours())
             {
                 if (mb.m_Started && mb.isActiveAndEnabled)
                     Send(mb, "LateUpdate");
             }
+            GUI.BeginPass();
+            foreach (MonoBehaviour mb in Behaviours())
+            {
+                if (mb.m_Started && mb.isActiveAndEnabled)
+                    Send(mb, "OnGUI");
+            }
+            GUI.EndPass();
             RunCoroutines(true);
             RunDestroys();
         }
@@ -151,10 +164,17 @@ namespace UnityEngine
             s_Objects.Add(go);
         }
 
+        // A loaded prefab is an asset, not part of the scene: it leaves the loop and is never activated.
+        internal static void MakeAsset(GameObject go)
+        {
+            go.m_Asset = true;
+            s_Objects.Remove(go);
+        }
+
         // Brings the Awake/OnEnable/OnDisable state of go and its children in line with their active and enabled flags.
         internal static void Activate(GameObject go)
         {
-            if (go.m_Destroyed)
+            if (go.m_Destroyed || go.m_Asset)
                 return;
             bool active = go.activeInHierarchy;
             go.m_ActiveNow = active;

@@ -10,6 +10,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_ActiveNow;
         internal bool m_DontDestroy;
+        internal bool m_Asset;
         string m_Name;
 
         public GameObject() : this("New Game Object")
