@@ -4,6 +4,8 @@ public enum AIPriorityOrder
     /// None is value 0, so an unset field means no ordering.
     /// </summary>
     None,
+    HpNone = None,
+    Default = None,
     NearestEnd,
     HpGreater,
     HpLess,
@@ -12,6 +14,8 @@ public enum AIPriorityOrder
 public enum AIPriorityType
 {
     None,
+    AllTarget = None,
+    Default = None,
     EnemyType,
     WithBuff,
     WithoutBuff

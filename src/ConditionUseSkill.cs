@@ -58,7 +58,7 @@ public class ConditionUseSkill : BattlerAINode
                     // Enemies get an extra ordering pass before the priority order is applied.
                     if(userData.aType == ActorType.Enemy)
                         userData.aiCtrl.OrderByEnemy(targetBattlers);
-                    userData.aiCtrl.ReorderBattler(ref targetBattlers, order);
+                    userData.aiCtrl.ReorderBattler(targetBattlers, order);
                     if(skill.AddSkillTargets(skill, targetBattlers))
                         return EResult.Success;
                 }
@@ -67,7 +67,7 @@ public class ConditionUseSkill : BattlerAINode
                 {
                     if(userData.aType == ActorType.Enemy)
                         userData.aiCtrl.OrderByEnemy(secondBattlers);
-                    userData.aiCtrl.ReorderBattler(ref secondBattlers, order);
+                    userData.aiCtrl.ReorderBattler(secondBattlers, order);
                     if(skill.AddSkillTargets(skill, secondBattlers))
                         return EResult.Success;
                 }

@@ -6,8 +6,7 @@ using FairyGUI;
 
 
 /// <summary>
-/// Maps names to views, presenters and models. The switches below match on AllView names, not on
-/// the constants declared here.
+/// Maps names to views, presenters and models.
 /// </summary>
 public class FrameworkFactory
 {

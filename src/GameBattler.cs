@@ -804,7 +804,7 @@ public abstract class GameBattler : GameActor
     /// is dropped when it lies on the tile the battler already stands on, so it does not turn back
     /// toward its own tile center.
     /// </summary>
-    public void SetPath(List<Vector3> path, bool corner = false)
+    public void SetPath(ref List<Vector3> path, bool corner = false)
     {
         PathCut = false;
         _pathes = path;

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Framework;
-using Framework.FSM;
-using Framework.Singletons;
 using UnityEngine;
 using protobuf;
 using UnityEngine.ResourceManagement.AsyncOperations;

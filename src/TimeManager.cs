@@ -467,7 +467,7 @@ public class TimerItem
     /// <summary>
     /// A non-positive interval is silently ignored; times &lt;= 0 means repeat indefinitely.
     /// </summary>
-    public void RegistCallBack(float interval, int times, Action<object> callback, object param, bool realtime = true)
+    public void RegistCallBack(float interval, int times, Action<object> callback, object param = null, bool realtime = true)
     {
         if (interval <= 0)
             return;

@@ -6,7 +6,7 @@ namespace BT2
     /// The accessors cast rootNode.userObject to GameBattler; if it holds anything else, userData
     /// is null and the others throw.
     /// </summary>
-    public abstract class BattlerSkillNode : Node
+    public abstract class BattlerAINode : Node
     {
         public GameBattler userData => (rootNode.userObject as GameBattler);
         

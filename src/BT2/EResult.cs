@@ -1,0 +1,10 @@
+namespace BT2
+{
+    public enum EResult
+    {
+        Success,
+        Fail,
+        Running,
+        Finish,
+    }
+}

@@ -1,0 +1,15 @@
+using System;
+
+namespace BT2
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class EditorDescriptionAttribute : Attribute
+    {
+        public readonly string description;
+
+        public EditorDescriptionAttribute(string description)
+        {
+            this.description = description;
+        }
+    }
+}

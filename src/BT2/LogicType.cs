@@ -1,0 +1,11 @@
+namespace BT2
+{
+    public enum LogicType
+    {
+        Equal,
+        Less,
+        Great,
+        GreatAndEqual,
+        LessAndEqual,
+    }
+}

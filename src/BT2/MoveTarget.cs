@@ -1,0 +1,9 @@
+namespace BT2
+{
+    public enum MoveTarget
+    {
+        NearestEnd,
+        ShortestEnd,
+        BlockOnly,
+    }
+}

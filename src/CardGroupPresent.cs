@@ -1,0 +1,7 @@
+public class CardGroupPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

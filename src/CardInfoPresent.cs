@@ -1,0 +1,7 @@
+public class CardInfoPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

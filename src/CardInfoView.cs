@@ -1,0 +1,6 @@
+public class CardInfoView : BaseView
+{
+    public CardInfoView(string name) : base(name)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class ChallengePresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,17 @@
+public class ChooseStageModel : IModel
+{
+    public Presenter presenter { get; set; }
+
+    public string Name
+    {
+        get { return AllView.ChooseStageM; }
+    }
+
+    public void Init() { }
+
+    public void RegistNetMessage() { }
+
+    public void Clear() { }
+
+    public void PreViewData(string[] param) { }
+}

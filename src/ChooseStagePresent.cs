@@ -1,0 +1,7 @@
+public class ChooseStagePresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

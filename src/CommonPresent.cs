@@ -1,0 +1,7 @@
+public class CommonPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,4 @@
+namespace DX
+{
+    public delegate void DXCallBack();
+}

@@ -1,0 +1,7 @@
+public class DrawCardPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

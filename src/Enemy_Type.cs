@@ -1,0 +1,6 @@
+/// <summary>
+/// config_enemy.type - 1.
+/// </summary>
+public enum Enemy_Type
+{
+}

@@ -1,0 +1,7 @@
+public class FightPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The GameObject helpers are Util's (AddMissingComponent and the rest).
+/// </summary>
+public class GoUtils : Util
+{
+}

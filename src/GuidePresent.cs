@@ -1,0 +1,7 @@
+public class GuidePresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

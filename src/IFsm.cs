@@ -1,0 +1,4 @@
+public interface IFsm<T> where T : class
+{
+    T Owner { get; }
+}

@@ -1,0 +1,6 @@
+public interface IPauseObj
+{
+    void Pause();
+
+    void Resume();
+}

@@ -1,0 +1,5 @@
+public class InfoItem
+{
+    public Presenter Pres;
+    public BaseView View;
+}

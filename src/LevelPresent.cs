@@ -1,0 +1,7 @@
+public class LevelPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,6 @@
+public class LevelView : BaseView
+{
+    public LevelView(string name) : base(name)
+    {
+    }
+}

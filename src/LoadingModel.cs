@@ -1,0 +1,17 @@
+public class LoadingModel : IModel
+{
+    public Presenter presenter { get; set; }
+
+    public string Name
+    {
+        get { return AllView.LoadingM; }
+    }
+
+    public void Init() { }
+
+    public void RegistNetMessage() { }
+
+    public void Clear() { }
+
+    public void PreViewData(string[] param) { }
+}

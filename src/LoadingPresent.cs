@@ -1,0 +1,7 @@
+public class LoadingPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

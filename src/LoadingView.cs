@@ -1,0 +1,6 @@
+public class LoadingView : BaseView
+{
+    public LoadingView(string name) : base(name)
+    {
+    }
+}

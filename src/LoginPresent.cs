@@ -1,0 +1,7 @@
+public class LoginPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,6 @@
+public class LoginView : BaseView
+{
+    public LoginView(string name) : base(name)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class MainPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

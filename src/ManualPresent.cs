@@ -1,0 +1,7 @@
+public class ManualPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,17 @@
+public class NoticeModel : IModel
+{
+    public Presenter presenter { get; set; }
+
+    public string Name
+    {
+        get { return AllView.NoticeM; }
+    }
+
+    public void Init() { }
+
+    public void RegistNetMessage() { }
+
+    public void Clear() { }
+
+    public void PreViewData(string[] param) { }
+}

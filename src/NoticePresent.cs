@@ -1,0 +1,7 @@
+public class NoticePresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,7 @@
+public class ResultPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// Created on first access to Instance, which a subclass also exposes as X.Instance.
+/// </summary>
+public class Singleton<T> where T : class, new()
+{
+    private static T _instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new T();
+            }
+            return _instance;
+        }
+    }
+}

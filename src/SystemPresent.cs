@@ -1,0 +1,7 @@
+public class SystemPresent : Presenter
+{
+    public override bool Open()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,17 @@
+public class TeamModel : IModel
+{
+    public Presenter presenter { get; set; }
+
+    public string Name
+    {
+        get { return AllView.TeamM; }
+    }
+
+    public void Init() { }
+
+    public void RegistNetMessage() { }
+
+    public void Clear() { }
+
+    public void PreViewData(string[] param) { }
+}

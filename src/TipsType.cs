@@ -1,0 +1,5 @@
+public enum TipsType
+{
+    Loading,
+    PopWin
+}

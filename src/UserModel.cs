@@ -1,0 +1,17 @@
+public class UserModel : IModel
+{
+    public Presenter presenter { get; set; }
+
+    public string Name
+    {
+        get { return AllView.UserM; }
+    }
+
+    public void Init() { }
+
+    public void RegistNetMessage() { }
+
+    public void Clear() { }
+
+    public void PreViewData(string[] param) { }
+}

@@ -1,0 +1,9 @@
+public enum ViewState
+{
+    None,
+    Openning,
+    Open,
+    Hide,
+    Close,
+    Destroy
+}

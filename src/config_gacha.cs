@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class config_gacha
+{
+    public int id;
+}

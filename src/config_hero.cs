@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public class config_hero
+{
+    public int id;
+}
