@@ -1,6 +1,5 @@
-// The start: a console program that plays Unity's part. It points the engine stand-in at the built Assets/,
-// creates the boot object with Entry (Unity's first scene), runs frames at real-time pace and reads input
-// commands from stdin or from --script FILE.
+// The start: a console program that plays Unity's part. It boots the game (Boot), runs frames at real-time pace and
+// reads input commands from stdin or from --script FILE.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -36,9 +35,7 @@ namespace Host
             reader.IsBackground = true;
             reader.Start();
 
-            EngineLoop.SetDataPath(Path.Combine(AppContext.BaseDirectory, "Assets"));
-            new GameObject("Entry").AddComponent<Entry>();
-
+            Boot.Start();
             while (!EngineLoop.QuitRequested)
             {
                 if (commands.TryTake(out string line))
@@ -74,15 +71,22 @@ namespace Host
         // Carries out one input command; false ends the program.
         static bool Execute(string line)
         {
-            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0 || words[0].StartsWith("#"))
                 return true;
+            string arg = words.Length > 1 ? words[1].Trim() : "";
             switch (words[0])
             {
                 case "wait":
-                    float seconds = words.Length > 1 ? float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture) : 0f;
+                    float seconds = arg.Length > 0 ? float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) : 0f;
                     for (int frames = Mathf.CeilToInt(seconds / FrameTime); frames > 0 && !EngineLoop.QuitRequested; frames--)
                         RunFrame();
+                    return true;
+                case "screen":
+                    Console.Write(Ui.Screen());
+                    return true;
+                case "click":
+                    Ui.Click(arg);
                     return true;
                 case "quit":
                     return false;

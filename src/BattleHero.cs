@@ -947,7 +947,7 @@ public class BattleHero : GameBattler
     }
     
     
-    public void ShowStarLvUpUI(bool isshow)
+    public void ShowStarLvUpUI(bool isshow = false)
     {
         if (headBar != null)
         {
@@ -977,7 +977,7 @@ public class BattleHero : GameBattler
     private GameObject startLvEffect;
     private GameObject startLvUpEffect;
 
-    public void ShowStarLvEffect(bool isShow)
+    public void ShowStarLvEffect(bool isShow = false)
     {
         if (startLvEffect != null)
         {

@@ -14,4 +14,9 @@ public class ChooseStageModel : IModel
     public void Clear() { }
 
     public void PreViewData(string[] param) { }
+
+    /// <summary>
+    /// The row index last picked in the stage list.
+    /// </summary>
+    public int defaultStageInd;
 }

@@ -650,7 +650,7 @@ public class Data
     /// <summary>
     /// This is a linear scan that returns the first match by id and level, or null.
     /// </summary>
-    public static config_card_unit GetCardUnit(int id, int level)
+    public static config_card_unit GetCardUnit(int id, int level = 1)
     {
         for (var i = 0; i < CardUnits.Count; i++)
         {

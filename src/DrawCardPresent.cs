@@ -4,4 +4,9 @@ public class DrawCardPresent : Presenter
     {
         return true;
     }
+
+    /// <summary>
+    /// The price of one draw, set by the draw view from gacha_cost; shown on the draw-again button.
+    /// </summary>
+    public int Cost;
 }

@@ -61,7 +61,7 @@ public class Lurker : MachineFunction
                     var view = PresenterMgr.Instance.GetView("fight") as FightView;
                     if (view != null && view.State == ViewState.Open)
                     {
-                        view.ShowDamageAni(dmg, e.transform.position);
+                        view.ShowDamageAni(dmg, e.transform.position, false);
                     }
                 }
             }

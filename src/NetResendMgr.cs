@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using TinyNet;
+using Buffer = TinyNet.Buffer;
 using UnityEngine;
 
 /// <summary>

@@ -370,7 +370,7 @@ public class UnusualCondition
         return false;
     }
 
-    public void AddUnusual(int id, object[] param)
+    public void AddUnusual(int id, params object[] param)
     {
         config_unusual_condition cfg = Data.Unusual_Conditions[id];
         // A resisted state is never applied.

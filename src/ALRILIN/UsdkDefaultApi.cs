@@ -11,6 +11,9 @@ namespace ALRILIN
         public void SdkInit()
         {
             TLog.Log("default ==> SdkInit call.");
+            // The receiver object is set up as on Android, so results sent to it by message arrive
+            // off-device too.
+            ALRILINCallBack.InitSDKCallback();
         }
 
         public void SdkLogin()

@@ -33,6 +33,7 @@ namespace UnityEngine
     internal static class AssetFiles
     {
         static readonly Dictionary<string, Object> s_Cache = new Dictionary<string, Object>();
+        internal static readonly Dictionary<string, Func<Object>> s_Built = new Dictionary<string, Func<Object>>();
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
         static readonly UnityContractResolver s_Resolver = new UnityContractResolver();
         static readonly ShortNameBinder s_Binder = new ShortNameBinder();
@@ -45,6 +46,8 @@ namespace UnityEngine
         // The asset of that key as the requested type (object or Object: whatever the file holds).
         internal static Object Load(string root, string key, Type type)
         {
+            if (root == ResRoot && s_Built.TryGetValue(key, out Func<Object> build))
+                return build();
             string path = FindFile(root, key, type);
             if (path == null)
             {

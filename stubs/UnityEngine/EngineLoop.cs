@@ -49,6 +49,12 @@ namespace UnityEngine
             Application.persistentDataPath = path;
         }
 
+        // An Addressables asset that Unity's editor would build (such as the config tables): built on each load of key.
+        public static void RegisterAsset(string key, Func<Object> build)
+        {
+            AssetFiles.s_Built[key] = build;
+        }
+
         public static IEnumerable<GameObject> AllObjects()
         {
             return s_Objects.ToArray();

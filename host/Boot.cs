@@ -1,0 +1,25 @@
+// The part of Unity the host plays before the first frame: the data path, the screen, the scene and the asset that
+// Unity's project and editor would hold, and the boot object with Entry (Unity's first scene).
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Boot
+    {
+        public static void Start()
+        {
+            EngineLoop.SetDataPath(Path.Combine(AppContext.BaseDirectory, "Assets"));
+            Screen.SetSize(720, 1280);
+            EngineLoop.RegisterAsset("config", () =>
+            {
+                ConfigTable table = ScriptableObject.CreateInstance<ConfigTable>();
+                table.Load();
+                return table;
+            });
+            EngineLoop.RegisterScene("Login", () => new GameObject("GameManager").AddComponent<GameManager>());
+            new GameObject("Entry").AddComponent<Entry>();
+        }
+    }
+}

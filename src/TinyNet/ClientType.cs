@@ -1,0 +1,10 @@
+namespace TinyNet
+{
+    public enum ClientType
+    {
+        GateWay,
+        Game,
+        Fight,
+        Watch,
+    }
+}

@@ -1,0 +1,8 @@
+namespace TinyNet
+{
+    public enum PackageType
+    {
+        Normal,
+        RC4,
+    }
+}

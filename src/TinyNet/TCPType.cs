@@ -1,0 +1,8 @@
+namespace TinyNet
+{
+    public enum TCPType
+    {
+        Normal,
+        DH64,
+    }
+}
