@@ -1,3 +1,4 @@
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -6,18 +7,40 @@ namespace Game.Tests
     public class StartTests
     {
         [Fact]
-        public void EntryLoadsTheLoginSceneAndItsOwnSceneIsUnloaded()
+        public void TheStartOpensTheLoginViewAndWritesTheSettings()
         {
-            GameObject built = null;
-            EngineLoop.RegisterScene("Login", () => built = new GameObject("LoginRoot"));
-            GameObject boot = new GameObject("Entry");
-            boot.AddComponent<Entry>();
+            GameHost.Start();
 
-            Frames.Run(2 * Frames.FrameTime);
+            Assert.NotNull(GameManager.Instance);
+            Assert.Null(GameObject.Find("Entry"));
+            Assert.Equal("Login", GameHost.Shown("Login/btn_login/title").text);
+            Assert.True(File.Exists(PathUtil.GameSettingPath));
+        }
 
-            Assert.NotNull(built);
-            Assert.Same(built, GameObject.Find("LoginRoot"));
-            Assert.True(boot == null);
+        [Fact]
+        public void TheNextStartReadsTheSavedSettings()
+        {
+            GameHost.Start();
+            Data.Setting._bgmVolume = 0.25f;
+            Data.SaveGameSetting();
+            Data.Setting._bgmVolume = 1f;
+
+            bool done = false;
+            Data.StartUp(() => done = true);
+            Assert.True(GameHost.RunUntil(() => done, 5));
+
+            Assert.Equal(0.25f, Data.Setting._bgmVolume);
+        }
+
+        [Fact]
+        public void ShippedTablesHaveTheRowsTheStartNeeds()
+        {
+            ConfigTable table = ScriptableObject.CreateInstance<ConfigTable>();
+            table.Load();
+
+            Assert.Single(table.Constant);
+            Assert.NotNull(table.Chapter_stars);
+            Assert.Contains(table.Views, v => v.view_name == "Login" && v.menu != null);
         }
 
         [Fact]

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Starts the game once per test run as the host does (Host.Boot), with the settings in a folder of its own,
+    // and runs its frames faster than real time.
+    public static class GameHost
+    {
+        static bool s_Started;
+
+        public static void Start()
+        {
+            if (s_Started)
+                return;
+            s_Started = true;
+            string data = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+            Directory.CreateDirectory(data);
+            EngineLoop.SetPersistentDataPath(data);
+            Host.Boot.Start();
+            Assert.True(RunUntil(() => Host.Ui.Find("Login/btn_login") != null, 10), "the Login view did not open");
+        }
+
+        // Runs frames until the condition holds or the game time runs out.
+        public static bool RunUntil(Func<bool> condition, float seconds)
+        {
+            for (float t = 0; t < seconds; t += Frames.FrameTime)
+            {
+                if (condition())
+                    return true;
+                EngineLoop.Frame(Frames.FrameTime);
+            }
+            return condition();
+        }
+
+        public static GObject Shown(string path)
+        {
+            return Host.Ui.Find(path);
+        }
+    }
+}
