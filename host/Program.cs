@@ -19,10 +19,13 @@ namespace Host
         public static int Main(string[] args)
         {
             TextReader input = Console.In;
+            bool server = true;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--script" && i + 1 < args.Length)
                     input = new StreamReader(args[++i]);
+                else if (args[i] == "--no-server")
+                    server = false;
             }
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>
@@ -35,7 +38,7 @@ namespace Host
             reader.IsBackground = true;
             reader.Start();
 
-            Boot.Start();
+            Boot.Start(server);
             while (!EngineLoop.QuitRequested)
             {
                 if (commands.TryTake(out string line))

@@ -17,6 +17,8 @@ public static class GameNetManager
     private static Dictionary<ClientType, NetClient> clients = new Dictionary<ClientType, NetClient>();
     private static Dictionary<ClientType, DH64Pair> dh64Pairs = new Dictionary<ClientType, DH64Pair>();
     private static bool tipShown;
+    // Set by a reconnect from the tip: its failure shows the tip again. A failed first connect waits for a request to time out.
+    private static bool retrying;
 
     static GameNetManager()
     {
@@ -124,7 +126,7 @@ public static class GameNetManager
         }
 
         NetClient game;
-        if (!tipShown && clients.TryGetValue(ClientType.Game, out game) && (game.isTcpClose || game.isTcpConnectFailed))
+        if (!tipShown && clients.TryGetValue(ClientType.Game, out game) && (game.isTcpClose || (retrying && game.isTcpConnectFailed)))
         {
             ShowReconnectTip(game);
         }
@@ -150,6 +152,7 @@ public static class GameNetManager
     {
         game.ResetAndClearStatus();
         tipShown = false;
+        retrying = true;
         game.ReConnect();
     }
 
@@ -158,6 +161,7 @@ public static class GameNetManager
         NetClient client;
         if (param is ClientType && clients.TryGetValue((ClientType)param, out client))
         {
+            retrying = false;
             client.EnableHeartbeat();
             client.Resend();
         }

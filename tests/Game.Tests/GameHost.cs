@@ -1,13 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using FairyGUI;
 using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
 {
-    // Starts the game once per test run as the host does (Host.Boot), with the settings in a folder of its own,
-    // and runs its frames faster than real time.
+    // Starts the game once per test run as the host does (Host.Boot, with the server stand-in), with the settings in a
+    // folder of its own, and runs its frames at real-time pace as the host does, so that the network keeps up.
     public static class GameHost
     {
         static bool s_Started;
@@ -24,14 +26,18 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Host.Ui.Find("Login/btn_login") != null, 10), "the Login view did not open");
         }
 
-        // Runs frames until the condition holds or the game time runs out.
+        // Runs frames until the condition holds or the time runs out.
         public static bool RunUntil(Func<bool> condition, float seconds)
         {
+            Stopwatch clock = Stopwatch.StartNew();
             for (float t = 0; t < seconds; t += Frames.FrameTime)
             {
                 if (condition())
                     return true;
                 EngineLoop.Frame(Frames.FrameTime);
+                int ahead = (int)(t * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0)
+                    Thread.Sleep(ahead);
             }
             return condition();
         }
