@@ -26,6 +26,15 @@ namespace Game.Tests
             Assert.True(RunUntil(() => Host.Ui.Find("Login/btn_login") != null, 10), "the Login view did not open");
         }
 
+        // Starts the game and logs in through the Login view once; afterwards "main" is open.
+        public static void LogIn()
+        {
+            Start();
+            if (GameManager.Instance != null && Shown("Login/btn_login") != null)
+                Assert.True(Host.Ui.Click("Login/btn_login"));
+            Assert.True(RunUntil(() => Shown("Main/time") != null, 10), "main did not open");
+        }
+
         // Runs frames until the condition holds or the time runs out.
         public static bool RunUntil(Func<bool> condition, float seconds)
         {

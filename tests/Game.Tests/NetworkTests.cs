@@ -8,10 +8,7 @@ namespace Game.Tests
         [Fact]
         public void LoginThroughTheServerOpensMainWithTheServersCurrencies()
         {
-            GameHost.Start();
-            Assert.True(Host.Ui.Click("Login/btn_login"));
-
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Main/time") != null, 10), "main did not open");
+            GameHost.LogIn();
 
             GameServer.PlayerProfile profile = Host.Boot.Server.Logic.Profile;
             GComponent main = (GComponent)GameHost.Shown("Main");
