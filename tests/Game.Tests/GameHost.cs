@@ -14,6 +14,9 @@ namespace Game.Tests
     {
         static bool s_Started;
 
+        // The screen as it was when the Login view had opened.
+        public static string StartScreen;
+
         public static void Start()
         {
             if (s_Started)
@@ -24,6 +27,7 @@ namespace Game.Tests
             EngineLoop.SetPersistentDataPath(data);
             Host.Boot.Start();
             Assert.True(RunUntil(() => Host.Ui.Find("Login/btn_login") != null, 10), "the Login view did not open");
+            StartScreen = Host.Ui.Screen();
         }
 
         // Starts the game and logs in through the Login view once; afterwards "main" is open.

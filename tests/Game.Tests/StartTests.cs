@@ -13,7 +13,7 @@ namespace Game.Tests
 
             Assert.NotNull(GameManager.Instance);
             Assert.Null(GameObject.Find("Entry"));
-            Assert.Equal("Login", GameHost.Shown("Login/btn_login/title").text);
+            Assert.Contains("btn_login [GButton]\n    title [GTextField] \"Login\"", GameHost.StartScreen);
             Assert.True(File.Exists(PathUtil.GameSettingPath));
         }
 
