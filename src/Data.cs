@@ -194,6 +194,7 @@ public class Data
         {
             BTree = rs;
         });
+        TinySkill.SkillData.Load();
 
         // onComplete runs only inside the config callback. The behaviour tree load is separate, so
         // BTree may still be null when onComplete runs.
@@ -454,13 +455,15 @@ public class Data
 
     #region 攻击范围表、队伍表
     /// <summary>
-    /// Both lookups start empty, so every troop and range query returns empty or null until they
-    /// are filled elsewhere.
+    /// Both lookups are filled by id from the assets of the labels "troops_range" and "troops"
+    /// (loaded on later frames).
     /// </summary>
     private static void InitTroopAndRange()
     {
         AllAttackRanges = new Dictionary<int, TroopsEditor.TroopsRange>();
         AllTroops = new Dictionary<int, TroopsEditor.Troops>();
+        ResMgr.Instance.LoadAssets<TroopsEditor.TroopsRange>(new List<object> { "troops_range" }, r => AllAttackRanges[r.id] = r);
+        ResMgr.Instance.LoadAssets<TroopsEditor.Troops>(new List<object> { "troops" }, t => AllTroops[t.id] = t);
     }
     #endregion
     #endregion

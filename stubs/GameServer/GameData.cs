@@ -22,10 +22,11 @@ namespace GameServer
 
         /// <summary>
         /// The player starts with the first CardCount rows of card.json, each at level 1, step 0, no
-        /// fragments; deck 1 holds the first DeckSize of them, in that order.
+        /// fragments; each of the DeckPages decks (ids 1..) holds the first DeckSize of them, in that order.
         /// </summary>
-        public const int CardCount = 8;
+        public const int CardCount = 6;
         public const int DeckSize = 5;
+        public const int DeckPages = 3;
 
         public const int VigorFallback = 100;
         /// <summary>
@@ -317,13 +318,17 @@ namespace GameServer
                     p.AddCard(c.id, 1);
                 }
             }
-            pbCardDeck deck = new pbCardDeck();
-            deck.id = 1;
-            for (int i = 0; i < p.Cards.Count && i < StartValues.DeckSize; i++)
+            for (int d = 1; d <= StartValues.DeckPages; d++)
             {
-                deck.card_list.Add(p.Cards[i].id.Value);
+                pbCardDeck page = new pbCardDeck();
+                page.id = d;
+                for (int i = 0; i < p.Cards.Count && i < StartValues.DeckSize; i++)
+                {
+                    page.card_list.Add(p.Cards[i].id.Value);
+                }
+                p.Decks.Add(page);
             }
-            p.Decks.Add(deck);
+            pbCardDeck deck = p.Decks[0];
             p.DungeonDeck = deck.id.Value;
             p.ChallengeDeck = deck.id.Value;
             p.ChallengeTimes = StartValues.ChallengeTimesPerDay;

@@ -1,0 +1,163 @@
+using System.Collections.Generic;
+using FairyGUI;
+using protobuf;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CardTests
+    {
+        internal static GameServer.PlayerProfile Profile { get { return Host.Boot.Server.Logic.Profile; } }
+
+        internal static CardGroupModel Cards
+        {
+            get { return PresenterMgr.Instance.GetPresenter<CardGroupPresent>(AllView.CardGroupP).GetModel<CardGroupModel>(); }
+        }
+
+        // Opens a view as a click would and waits until its component is shown.
+        internal static GComponent Open(string view, string component)
+        {
+            PresenterMgr.Instance.OpenView(view);
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown(component) != null, 5), view + " did not open");
+            return (GComponent)GameHost.Shown(component);
+        }
+
+        internal static void WaitClosed(string component)
+        {
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown(component) == null, 5), component + " did not close");
+        }
+
+        // Items the server keeps for the notice, claimed through the notice view (7001), which then closes.
+        internal static void Claim(params int[] pairs)
+        {
+            for (int i = 0; i < pairs.Length; i += 2)
+                Host.Boot.Server.Logic.AddNoticeReward(pairs[i], pairs[i + 1]);
+            PresenterMgr.Instance.GetPresenter<NoticePresent>(AllView.NoticeP).OpenNotice();
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Notice/rewardlist") is GList l && l.numChildren == pairs.Length / 2, 5));
+            Assert.True(Host.Ui.Click("Notice/btn_get"));
+            WaitClosed("Notice");
+        }
+
+        static GButton ItemOf(GList list, int id)
+        {
+            for (int i = 0; i < list.numChildren; i++)
+                if ((list.GetChildAt(i).data as config_card).id == id)
+                    return list.GetChildAt(i).asButton;
+            return null;
+        }
+
+        [Fact]
+        public void TheCollectionListsOwnedCardsFirstAndOpensTheInfoAndTheTip()
+        {
+            GameHost.LogIn();
+            GComponent view = Open("cardgroup", "CardGroup");
+            GList list = view.GetChild("cardlist").asList;
+            Assert.Equal(Data.Cards.Count, list.numChildren);
+            bool ownedPart = true;
+            for (int i = 0; i < list.numChildren; i++)
+            {
+                GButton item = list.GetChildAt(i).asButton;
+                int id = (item.data as config_card).id;
+                bool owned = Profile.GetCard(id) != null && Profile.GetCard(id).lv > 0;
+                Assert.True(ownedPart || !owned, "owned card " + id + " after one not owned");
+                ownedPart = owned;
+                Assert.Equal(owned ? "owned" : "notowned", item.GetController("composite").selectedPage);
+                Assert.Equal(owned ? Profile.GetCard(id).lv + "级" : "", item.GetChild("level").text);
+            }
+            Assert.False(ownedPart, "no card is shown as not owned");
+
+            Assert.True(Host.Ui.Click("CardGroup/cardlist/0"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/name") != null, 5));
+            Assert.Equal((list.GetChildAt(0).data as config_card).name, GameHost.Shown("CardInfo/name").text);
+            WaitClosed("CardGroup");
+            Assert.True(Host.Ui.Click("CardInfo/btn_close"));
+            WaitClosed("CardInfo");
+
+            view = Open("cardgroup", "CardGroup");
+            GObject first = view.GetChild("cardlist").asList.GetChildAt(0);
+            Assert.True(Stage.inst.SimulateTouchBegin(first));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardTips/tipsinfo/name") != null, 5));
+            Stage.inst.SimulateTouchEnd();
+            Assert.Equal((first.data as config_card).name, GameHost.Shown("CardTips/tipsinfo/name").text);
+            Assert.Null(GameHost.Shown("CardInfo"));
+            Assert.True(Host.Ui.Click("CardTips/tipsinfo/btn_close"));
+            WaitClosed("CardTips");
+            PresenterMgr.Instance.CloseView("cardgroup");
+            WaitClosed("CardGroup");
+        }
+
+        [Fact]
+        public void CardInfoLevelsUpBreaksThroughAndChangesTheTroopShape()
+        {
+            GameHost.LogIn();
+            int id = 10010002;
+            config_card_unit unit = Data.GetCardUnit(id, 1);
+            Claim(id + 10000000, 30, (int)DXSubType.Gold, 300);
+            int lv = Profile.GetCard(id).lv.Value;
+            GList list = Open("cardgroup", "CardGroup").GetChild("cardlist").asList;
+            if (lv < 3)
+                Assert.Equal("can", ItemOf(list, id).GetController("upgrade").selectedPage);
+            ItemOf(list, id).SimulateClick();
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/name") != null, 5));
+            for (; lv < 3; lv++)
+            {
+                ulong gold = Profile.Gold;
+                Assert.True(Host.Ui.Click("CardInfo/btn_upgrade"));
+                Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/level").text == (lv + 1) + "级", 5));
+                Assert.Equal(lv + 1, Cards.GetCard(id).lv);
+                Assert.Equal(gold - (ulong)Data.GetCardUnit(id, lv + 1).level_cost_other[0][1], Profile.Gold);
+            }
+            int step = Profile.GetCard(id).step.GetValueOrDefault();
+            Assert.True(Host.Ui.Click("CardInfo/btn_break"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/class").text == "+" + (step + 1), 5));
+            Assert.Equal(step + 1, Profile.GetCard(id).step);
+
+            int other = Profile.GetCard(id).queue_id.GetValueOrDefault() == unit.queue[1] ? 0 : 1;
+            Assert.True(Host.Ui.Click("CardInfo/troopslist/" + other));
+            Assert.True(GameHost.RunUntil(() => Cards.GetCard(id).queue_id == unit.queue[other], 5));
+            Assert.Equal(unit.queue[other], Profile.GetCard(id).queue_id);
+            Assert.True(Host.Ui.Click("CardInfo/btn_close"));
+            WaitClosed("CardInfo");
+
+            list = Open("cardgroup", "CardGroup").GetChild("cardlist").asList;
+            Assert.Equal("3级", ItemOf(list, id).GetChild("level").text);
+            Assert.Equal("+" + (step + 1), ItemOf(list, id).GetChild("class").text);
+            PresenterMgr.Instance.CloseView("cardgroup");
+            WaitClosed("CardGroup");
+        }
+
+        [Fact]
+        public void LevelUpIsRefusedWithATipWhenFragmentsAreShort()
+        {
+            GameHost.LogIn();
+            config_card card = Data.Cards[10010001];
+            pbCard owned = Cards.GetCard(card.id);
+            if (owned.lv >= 3)
+                return;
+            Assert.True(owned.frag.GetValueOrDefault() < Data.GetCardUnit(card.id, owned.lv.Value + 1).level_cost_frag);
+            BaseView info = PresenterMgr.Instance.OpenView("cardinfo");
+            info.SetParam(new List<object> { card });
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/btn_upgrade") != null, 5));
+            int lv = owned.lv.Value;
+            Assert.True(Host.Ui.Click("CardInfo/btn_upgrade"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("tipsbar_001/tips") != null, 2));
+            Assert.Equal(Data.GetLanguage("card_lack_frag"), GameHost.Shown("tipsbar_001/tips").text);
+            GameHost.RunUntil(() => false, 0.5f);
+            Assert.Equal(lv, Profile.GetCard(card.id).lv);
+            Assert.True(Host.Ui.Click("CardInfo/btn_close"));
+            WaitClosed("CardInfo");
+        }
+
+        [Fact]
+        public void TheTroopsAndRangesAreLoadedFromTheirLabels()
+        {
+            GameHost.LogIn();
+            foreach (config_card_unit unit in Data.CardUnits)
+            {
+                Assert.True(Data.AllAttackRanges.ContainsKey(unit.att_area));
+                foreach (int queue in unit.queue)
+                    Assert.NotNull(Data.GetTroopByQueue(unit.id, unit.level, queue));
+            }
+        }
+    }
+}
