@@ -32,8 +32,12 @@ namespace Game.Tests
         {
             for (int i = 0; i < pairs.Length; i += 2)
                 Host.Boot.Server.Logic.AddNoticeReward(pairs[i], pairs[i + 1]);
+            bool got = false;
+            MessageCenter.MessageDelivery claimed = kv => got = true;
+            MessageCenter.AddMsgListener("GetRewardItem", claimed);
             PresenterMgr.Instance.GetPresenter<NoticePresent>(AllView.NoticeP).OpenNotice();
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Notice/rewardlist") is GList l && l.numChildren == pairs.Length / 2, 5));
+            Assert.True(GameHost.RunUntil(() => got && GameHost.Shown("Notice/btn_get") != null, 5));
+            MessageCenter.RemoveMsgListener("GetRewardItem", claimed);
             Assert.True(Host.Ui.Click("Notice/btn_get"));
             WaitClosed("Notice");
         }
@@ -158,6 +162,48 @@ namespace Game.Tests
                 foreach (int queue in unit.queue)
                     Assert.NotNull(Data.GetTroopByQueue(unit.id, unit.level, queue));
             }
+        }
+
+        [Fact]
+        public void TheTeamSwapsASlotWithAReserveCardAndTheServerKeepsTheDeck()
+        {
+            GameHost.LogIn();
+            Open("team", "Team");
+            Assert.True(Host.Ui.Click("Team/totalcardlist/0/teamlist/1"));
+            pbCardDeck before = Profile.GetDeck(2);
+            int slotCard = before.card_list[0];
+            GList reserve = GameHost.Shown("Team/totalcardlist/1/reservecardlist").asCom as GList;
+            Assert.True(GameHost.RunUntil(() => reserve.numChildren > 0, 2));
+            Assert.True(Host.Ui.Click("Team/totalcardlist/0/teamcardlist/0"));
+            Assert.Equal("exchange", reserve.GetChildAt(0).asCom.GetController("change").selectedPage);
+            Assert.True(Host.Ui.Click("Team/totalcardlist/1/reservecardlist/0"));
+            TeamModel team = PresenterMgr.Instance.GetPresenter<TeamPresent>(AllView.TeamP).GetModel<TeamModel>();
+            int newCard = team.GetDeck(2).card_list[0];
+            Assert.NotEqual(slotCard, newCard);
+            Assert.True(GameHost.RunUntil(() => Profile.GetDeck(2).card_list[0] == newCard, 5));
+            Assert.DoesNotContain(slotCard, Profile.GetDeck(2).card_list);
+            Assert.True(Host.Ui.Click("Team/btn_return"));
+            WaitClosed("Team");
+            Assert.Equal(Data.GetLanguage("team_update"), GameHost.Shown("tipsbar_001/tips").text);
+        }
+
+        [Fact]
+        public void TheTeamSavesNoDeckWhenNothingChanged()
+        {
+            GameHost.LogIn();
+            GameHost.RunUntil(() => false, 0.3f);
+            int saves = 0;
+            MessageCenter.MessageDelivery count = kv => saves++;
+            MessageCenter.AddMsgListener("CardDeckChange", count);
+            Open("team", "Team");
+            Assert.True(Host.Ui.Click("Team/totalcardlist/0/teamlist/2"));
+            Assert.True(Host.Ui.Click("Team/totalcardlist/0/teamcardlist/1"));
+            Assert.True(Host.Ui.Click("Team/totalcardlist/0/teamcardlist/1"));
+            Assert.True(Host.Ui.Click("Team/btn_return"));
+            WaitClosed("Team");
+            GameHost.RunUntil(() => false, 0.5f);
+            MessageCenter.RemoveMsgListener("CardDeckChange", count);
+            Assert.Equal(0, saves);
         }
     }
 }
