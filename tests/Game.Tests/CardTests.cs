@@ -57,18 +57,20 @@ namespace Game.Tests
             GComponent view = Open("cardgroup", "CardGroup");
             GList list = view.GetChild("cardlist").asList;
             Assert.Equal(Data.Cards.Count, list.numChildren);
-            bool ownedPart = true;
+            // Owned first, then higher level, higher quality, lower id.
+            long last = long.MinValue;
             for (int i = 0; i < list.numChildren; i++)
             {
                 GButton item = list.GetChildAt(i).asButton;
-                int id = (item.data as config_card).id;
-                bool owned = Profile.GetCard(id) != null && Profile.GetCard(id).lv > 0;
-                Assert.True(ownedPart || !owned, "owned card " + id + " after one not owned");
-                ownedPart = owned;
+                config_card card = item.data as config_card;
+                pbCard mine = Profile.GetCard(card.id);
+                bool owned = mine != null && mine.lv > 0;
+                long key = (owned ? 0L : 1L) << 40 | (long)(99 - (owned ? mine.lv.Value : 0)) << 32 | (long)(9 - card.quality) << 28 | (long)(card.id % 10000000);
+                Assert.True(key > last, "card " + card.id + " is out of order");
+                last = key;
                 Assert.Equal(owned ? "owned" : "notowned", item.GetController("composite").selectedPage);
-                Assert.Equal(owned ? Profile.GetCard(id).lv + "级" : "", item.GetChild("level").text);
+                Assert.Equal(owned ? mine.lv + "级" : "", item.GetChild("level").text);
             }
-            Assert.False(ownedPart, "no card is shown as not owned");
 
             Assert.True(Host.Ui.Click("CardGroup/cardlist/0"));
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/name") != null, 5));
@@ -138,7 +140,9 @@ namespace Game.Tests
             pbCard owned = Cards.GetCard(card.id);
             if (owned.lv >= 3)
                 return;
-            Assert.True(owned.frag.GetValueOrDefault() < Data.GetCardUnit(card.id, owned.lv.Value + 1).level_cost_frag);
+            // Draws may have given fragments: the server and the game both hold none for this card.
+            Profile.GetCard(card.id).frag = 0;
+            owned.frag = 0;
             BaseView info = PresenterMgr.Instance.OpenView("cardinfo");
             info.SetParam(new List<object> { card });
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("CardInfo/btn_upgrade") != null, 5));

@@ -1,22 +1,14 @@
 using FairyGUI;
+using protobuf;
 using Xunit;
 
 namespace Game.Tests
 {
     public class SummonTests
     {
-        [Fact]
-        public void ADrawPaysRevealsThreeCardsShowsNewOnesAndAddsThemToTheCollection()
+        // Plays the reveal of the shown draw, closing each "drawcardresult" a new card opens; checks the cards.
+        static void Reveal(DrawCardModel model)
         {
-            GameHost.LogIn();
-            CardTests.Claim((int)DXSubType.Diamond, 100);
-            int diamonds = CardTests.Profile.Diamond;
-            CardTests.Open("drawcard", "DrawCard");
-            Assert.Equal("100", GameHost.Shown("DrawCard/btn_wish03/cost").text);
-            Assert.True(Host.Ui.Click("DrawCard/btn_wish03"));
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("DrawCardShow/reward01") != null, 6));
-            Assert.Equal(diamonds - 100, CardTests.Profile.Diamond);
-            DrawCardModel model = PresenterMgr.Instance.GetPresenter<DrawCardPresent>(AllView.DrawCardP).GetModel<DrawCardModel>();
             int results = 0;
             while (!GameHost.Shown("DrawCardShow/btn_get").visible)
             {
@@ -40,6 +32,26 @@ namespace Game.Tests
                 fresh += isNew ? 1 : 0;
             }
             Assert.Equal(fresh, results);
+        }
+
+        [Fact]
+        public void ADrawPaysRevealsThreeCardsShowsNewOnesAndCanDrawAgain()
+        {
+            GameHost.LogIn();
+            CardTests.Claim((int)DXSubType.Diamond, 200);
+            int diamonds = CardTests.Profile.Diamond;
+            CardTests.Open("drawcard", "DrawCard");
+            Assert.Equal("100", GameHost.Shown("DrawCard/btn_wish03/cost").text);
+            Assert.True(Host.Ui.Click("DrawCard/btn_wish03"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("DrawCardShow/reward01") != null, 6));
+            Assert.Equal(diamonds - 100, CardTests.Profile.Diamond);
+            DrawCardModel model = PresenterMgr.Instance.GetPresenter<DrawCardPresent>(AllView.DrawCardP).GetModel<DrawCardModel>();
+            Reveal(model);
+            pbGachaDo first = model.GachaDo;
+            Assert.True(Host.Ui.Click("DrawCardShow/btn_again"));
+            Assert.True(GameHost.RunUntil(() => model.GachaDo != first && GameHost.Shown("DrawCardShow/reward01") != null, 8));
+            Assert.Equal(diamonds - 200, CardTests.Profile.Diamond);
+            Reveal(model);
             Assert.True(Host.Ui.Click("DrawCardShow/btn_get"));
             CardTests.WaitClosed("DrawCardShow");
             Assert.True(GameHost.RunUntil(() => GRoot.inst.touchable, 2));
@@ -72,8 +84,12 @@ namespace Game.Tests
             ulong gold = CardTests.Profile.Gold;
             Host.Boot.Server.Logic.AddNoticeReward((int)DXSubType.Gold, 20);
             object called = null;
+            bool got = false;
+            MessageCenter.MessageDelivery claimed = kv => got = true;
+            MessageCenter.AddMsgListener("GetRewardItem", claimed);
             PresenterMgr.Instance.GetPresenter<NoticePresent>(AllView.NoticeP).OpenNotice(p => called = p, "done");
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Notice/rewardlist") is GList l && l.numChildren == 1, 5));
+            Assert.True(GameHost.RunUntil(() => got && GameHost.Shown("Notice/rewardlist") is GList l && l.numChildren == 1, 5));
+            MessageCenter.RemoveMsgListener("GetRewardItem", claimed);
             Assert.Equal("20", GameHost.Shown("Notice/rewardlist/0/num").text);
             Assert.Equal(gold + 20, CardTests.Profile.Gold);
             Assert.True(Host.Ui.Click("Notice/btn_get"));
