@@ -98,7 +98,7 @@ public class SoundClip
     public int Guide { get { return _guid; } }
     public SoundType Type { get { return _type; } }
     public AudioClip Clip { get { return _clip; } }
-    public float Volume { get { return _volume; } }
+    public float Volume { get { return _volume; } set { _volume = value; } }
     private Sequence _sequence;
     public bool IgnoreVolumeChange = false;
     public SoundClip(int id, SoundType type)
@@ -322,10 +322,10 @@ public class LowerItem
             // its own type value.
             if (_table.lowerP.type == -1 && c.Table.ID != this._table.ID)
             {
-                c.FadeOut(_table.lowerP.scale, _table.lowerP.fade_out);
+                c.FadeOut(c.Volume * _table.lowerP.scale, _table.lowerP.fade_out);
             }
             else if(c.Table.type== this._table.lowerP.type){
-                c.FadeOut(_table.lowerP.scale, _table.lowerP.fade_out);
+                c.FadeOut(c.Volume * _table.lowerP.scale, _table.lowerP.fade_out);
             }
         }
         _isFinished = false;
@@ -623,7 +623,8 @@ public class SoundMgr : MonoBehaviour
             {
                 // AudioSrc is null until the clip loads, so a volume change in that window would
                 // fail for such a clip.
-                _clips[i].AudioSrc.volume = this._bgmVolume * _clips[i].Table.Volume;
+                _clips[i].Volume = this._bgmVolume * _clips[i].Table.Volume;
+                _clips[i].AudioSrc.volume = _clips[i].Volume;
             }
         }
     }
@@ -634,7 +635,8 @@ public class SoundMgr : MonoBehaviour
         {
             if (_clips[i].Type == SoundType.EFFECT && _clips[i].IgnoreVolumeChange==false )
             {
-                _clips[i].AudioSrc.volume = this._fxVolume* _clips[i].Table.Volume;
+                _clips[i].Volume = this._fxVolume * _clips[i].Table.Volume;
+                _clips[i].AudioSrc.volume = _clips[i].Volume;
             }
         }
     }
