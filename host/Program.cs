@@ -20,12 +20,15 @@ namespace Host
         {
             TextReader input = Console.In;
             bool server = true;
+            string scene = null;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--script" && i + 1 < args.Length)
                     input = new StreamReader(args[++i]);
                 else if (args[i] == "--no-server")
                     server = false;
+                else if (args[i] == "--scene" && i + 1 < args.Length)
+                    scene = args[++i];
             }
             var commands = new BlockingCollection<string>();
             var reader = new Thread(() =>
@@ -38,7 +41,10 @@ namespace Host
             reader.IsBackground = true;
             reader.Start();
 
-            Boot.Start(server);
+            if (scene == null)
+                Boot.Start(server);
+            else
+                Boot.StartScene(scene);
             while (!EngineLoop.QuitRequested)
             {
                 if (commands.TryTake(out string line))
@@ -60,7 +66,7 @@ namespace Host
         }
 
         // Runs one frame and sleeps until its real time has passed.
-        static void RunFrame()
+        internal static void RunFrame()
         {
             EngineLoop.Frame(FrameTime);
             s_NextFrame += FrameTime;
@@ -69,6 +75,29 @@ namespace Host
                 Thread.Sleep(TimeSpan.FromSeconds(ahead));
             else if (ahead < -1)
                 s_NextFrame = s_Clock.Elapsed.TotalSeconds;
+        }
+
+        internal static void Wait(float seconds)
+        {
+            for (int frames = Mathf.CeilToInt(seconds / FrameTime); frames > 0 && !EngineLoop.QuitRequested; frames--)
+                RunFrame();
+        }
+
+        internal static float Seconds(string text)
+        {
+            return text.Length > 0 ? float.Parse(text, System.Globalization.CultureInfo.InvariantCulture) : 0f;
+        }
+
+        // All words but the last, and the last word.
+        static string Head(string arg)
+        {
+            int space = arg.LastIndexOf(' ');
+            return space < 0 ? arg : arg.Substring(0, space);
+        }
+
+        static string Tail(string arg)
+        {
+            return arg.Substring(arg.LastIndexOf(' ') + 1);
         }
 
         // Carries out one input command; false ends the program.
@@ -81,15 +110,29 @@ namespace Host
             switch (words[0])
             {
                 case "wait":
-                    float seconds = arg.Length > 0 ? float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture) : 0f;
-                    for (int frames = Mathf.CeilToInt(seconds / FrameTime); frames > 0 && !EngineLoop.QuitRequested; frames--)
-                        RunFrame();
+                    Wait(Seconds(arg));
                     return true;
                 case "screen":
                     Console.Write(Ui.Screen());
                     return true;
                 case "click":
                     Ui.Click(arg);
+                    return true;
+                case "press":
+                    Ui.Press(Head(arg), Seconds(Tail(arg)));
+                    return true;
+                case "drag":
+                    Ui.Drag(arg);
+                    return true;
+                case "tap":
+                    Ui.TapTile(int.Parse(Tail(arg)));
+                    return true;
+                case "gui":
+                    GUI.Click(arg);
+                    return true;
+                case "send":
+                    string[] send = arg.Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+                    Ui.Send(send[0], send.Length > 1 ? send[1] : "", send.Length > 2 ? send[2] : "");
                     return true;
                 case "quit":
                     return false;

@@ -1,5 +1,8 @@
-// The host's view of the game's screens: the shown FairyGUI tree and UGUI texts as text, and clicks by path.
+// The host's view of the game's screens: the shown FairyGUI tree, UGUI texts and IMGUI buttons as text; clicks, long
+// presses and drags by path, taps on the fight's tiles, and messages sent to objects as Android's UnitySendMessage does.
+using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using FairyGUI;
@@ -10,6 +13,9 @@ namespace Host
 {
     public static class Ui
     {
+        // Runs the game for some seconds between the steps of a press, drag or tap: the host's paced frames (or a test's).
+        public static Action<float> Run = Program.Wait;
+
         // The shown FairyGUI objects (names, kinds, texts, controller pages) and the active UGUI texts.
         public static string Screen()
         {
@@ -22,6 +28,8 @@ namespace Host
                 if (text != null && go.activeInHierarchy && !string.IsNullOrEmpty(text.text))
                     sb.Append("ugui ").Append(PathOf(go.transform)).Append(": \"").Append(text.text).Append("\"\n");
             }
+            foreach (string label in GUI.buttonLabels)
+                sb.Append("gui \"").Append(label).Append("\"\n");
             return sb.ToString();
         }
 
@@ -83,6 +91,109 @@ namespace Host
                 return false;
             }
             return obj.SimulateClick();
+        }
+    
+        // A long press: the finger stays down on the object for that many seconds.
+        public static bool Press(string path, float seconds)
+        {
+            GObject obj = Find(path);
+            if (obj == null || !Stage.inst.SimulateTouchBegin(obj))
+            {
+                Debug.LogWarning("press: nothing to touch at " + path);
+                return false;
+            }
+            Run(seconds);
+            return Stage.inst.SimulateTouchEnd();
+        }
+
+        // "PATH tile N" or "PATH X Y" (screen pixels, origin bottom left as Unity's Input): the finger goes down on the
+        // object, moves to the tile's screen position or to X Y over a few frames (FairyGUI's touch and Unity's mouse
+        // together), and goes up there.
+        public static bool Drag(string arg)
+        {
+            string[] w = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (w.Length < 3)
+                return false;
+            string path = string.Join(" ", w, 0, w.Length - 2);
+            Vector2? to = w[w.Length - 2] == "tile"
+                ? TilePoint(int.Parse(w[w.Length - 1]))
+                : new Vector2(float.Parse(w[w.Length - 2], CultureInfo.InvariantCulture), float.Parse(w[w.Length - 1], CultureInfo.InvariantCulture));
+            GObject obj = Find(path);
+            if (obj == null || to == null || !Stage.inst.SimulateTouchBegin(obj))
+            {
+                Debug.LogWarning("drag: nothing to drag at " + path + " or no place " + arg);
+                return false;
+            }
+            Vector2 touch = Stage.inst.GetTouchPosition(0);
+            Vector2 from = new Vector2(touch.x, UnityEngine.Screen.height - touch.y);
+            Input.SetMouse(from, true);
+            const int Steps = 10;
+            for (int i = 1; i <= Steps; i++)
+            {
+                float f = i / (float)Steps;
+                Vector2 p = new Vector2(from.x + (to.Value.x - from.x) * f, from.y + (to.Value.y - from.y) * f);
+                Input.SetMouse(p, true);
+                Run(1f / 60f);
+                Stage.inst.SimulateTouchMove(new Vector2(p.x, UnityEngine.Screen.height - p.y));
+            }
+            Stage.inst.SimulateTouchEnd();
+            Input.SetMouse(to.Value, false);
+            Run(1f / 60f);
+            return true;
+        }
+
+        // A tap on the world at the tile's screen position: the mouse goes down and up on separate frames.
+        public static bool TapTile(int index)
+        {
+            Vector2? at = TilePoint(index);
+            if (at == null)
+            {
+                Debug.LogWarning("tap: no tile " + index);
+                return false;
+            }
+            Input.SetMouse(at.Value, true);
+            Input.SetMouse(at.Value, false);
+            Run(2f / 60f);
+            return true;
+        }
+
+        // The screen point (pixels, origin bottom left) of the current map's tile N: the local player's tiles in a fight,
+        // else the first map's; tiles are numbered x * DimensionY + y as MapData does.
+        public static Vector2? TilePoint(int index)
+        {
+            GameMap map = GameMap.Instance;
+            if (map == null || Camera.main == null)
+                return null;
+            MapFight fight = map as MapFight;
+            MapData data = fight != null && fight.localPlayer != null ? map.mapDatas[fight.localPlayer.teamId] : map.mapDatas.FirstOrDefault(d => d != null);
+            MapTileHolder tile = data != null && index >= 0 ? data.GetHolder(index) : null;
+            if (tile == null)
+                return null;
+            Vector3 p = Camera.main.WorldToScreenPoint(tile.transform.position);
+            return new Vector2(p.x, p.y);
+        }
+
+        // What Android's UnitySendMessage does: the active GameObject of that name gets the call of its components' method
+        // of that name taking one string.
+        public static bool Send(string objectName, string method, string arg)
+        {
+            GameObject go = EngineLoop.AllObjects().FirstOrDefault(o => o.name == objectName && o.activeInHierarchy);
+            bool sent = false;
+            if (go != null)
+            {
+                foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+                {
+                    var m = mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
+                    if (m != null)
+                    {
+                        m.Invoke(mb, new object[] { arg });
+                        sent = true;
+                    }
+                }
+            }
+            if (!sent)
+                Debug.LogWarning("send: no " + objectName + "." + method + "(string)");
+            return sent;
         }
     }
 }

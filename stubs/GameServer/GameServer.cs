@@ -38,6 +38,12 @@ namespace GameServer
         public bool EncryptReplies = true;
 
         /// <summary>
+        /// Test switch: the next request with this id is read and left unanswered (as if lost), then the switch
+        /// clears itself. 0: every request is answered.
+        /// </summary>
+        public volatile int DropRequest;
+
+        /// <summary>
         /// The game rules and the profile; created on the first Start from the config tables under
         /// Application.dataPath, and kept across Stop/Start.
         /// </summary>
@@ -134,6 +140,12 @@ namespace GameServer
                         {
                             Console.WriteLine("[GameServer] bad request frame, closing the link");
                             break;
+                        }
+                        if (id != 0 && id == DropRequest)
+                        {
+                            DropRequest = 0;
+                            Console.WriteLine("[GameServer] request " + id + " dropped");
+                            continue;
                         }
                         Reply reply = Logic.Handle(id, body);
                         Send(stream, reply.PacketId, reply.Messages, key);
