@@ -19,6 +19,9 @@ namespace Game.Tests
 
         public static void Start()
         {
+            // Like the host, the game runs with no synchronization context: its async void loads resume in the player
+            // loop, and xunit does not wait for them after the test.
+            SynchronizationContext.SetSynchronizationContext(null);
             if (s_Started)
                 return;
             s_Started = true;
@@ -42,6 +45,7 @@ namespace Game.Tests
         // Runs frames until the condition holds or the time runs out.
         public static bool RunUntil(Func<bool> condition, float seconds)
         {
+            SynchronizationContext.SetSynchronizationContext(null);
             Stopwatch clock = Stopwatch.StartNew();
             for (float t = 0; t < seconds; t += Frames.FrameTime)
             {

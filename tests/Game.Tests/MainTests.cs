@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using FairyGUI;
 using protobuf;
@@ -45,9 +46,8 @@ namespace Game.Tests
         public void ALockedTabShowsTheUnlockTipWithTheLevelNameAndDoesNotSwitch()
         {
             GameHost.LogIn();
-            pbDungeon cleared;
-            bool wasCleared = Levels.allLevelData.TryGetValue(UnlockLevel, out cleared);
-            Levels.allLevelData.Remove(UnlockLevel);
+            var saved = new Dictionary<int, pbDungeon>(Levels.allLevelData);
+            Levels.allLevelData.Clear();
             MainView main = (MainView)PresenterMgr.Instance.GetView(AllView.MainV);
             main.InitUnlockStatus();
             GButton cards = (GButton)GameHost.Shown("Main/navigationbar/0");
@@ -64,9 +64,9 @@ namespace Game.Tests
             Assert.Equal("unlocked", cards.GetController("status").selectedPage);
             Assert.Equal("locked", ((GButton)GameHost.Shown("Main/navigationbar/3")).GetController("status").selectedPage);
 
-            Levels.allLevelData.Remove(UnlockLevel);
-            if (wasCleared)
-                Levels.allLevelData[UnlockLevel] = cleared;
+            Levels.allLevelData.Clear();
+            foreach (var level in saved)
+                Levels.allLevelData[level.Key] = level.Value;
             main.InitUnlockStatus();
         }
 
