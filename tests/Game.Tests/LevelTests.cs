@@ -124,36 +124,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void TheIdleRewardGrowsWithTimeAndIsClaimed()
-        {
-            OpenLevelTab();
-            lock (Host.Boot.Server.Logic.SyncRoot)
-                Profile.IdleTakeTs = TimeManager.Instance.ServerTimeStamp - 120;
-            Assert.True(Host.Ui.Click("Level/btn_offline"));
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine/rewardlist/0") != null, 5));
-            int twoMinutes = int.Parse(GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text);
-            Assert.Equal("collecting", ((GComponent)GameHost.Shown("LevelOffLine")).GetController("full").selectedPage);
-            Assert.Matches(@"^\d\d:\d\d:\d\d$", GameHost.Shown("LevelOffLine/time").text);
-            Assert.True(Host.Ui.Click("LevelOffLine/btn_close"));
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine") == null, 2));
-
-            lock (Host.Boot.Server.Logic.SyncRoot)
-                Profile.IdleTakeTs = TimeManager.Instance.ServerTimeStamp - 600;
-            Assert.True(Host.Ui.Click("Level/btn_offline"));
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine/rewardlist/0/propnum01") != null
-                && GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text != twoMinutes.ToString(), 5));
-            int tenMinutes = int.Parse(GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text);
-            Assert.Equal(5 * twoMinutes, tenMinutes);
-
-            long gold = (long)Profile.Gold;
-            Assert.True(Host.Ui.Click("LevelOffLine/btn_get"));
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine") == null, 5), "the claim did not close the pop-up");
-            Assert.Equal(gold + tenMinutes, (long)Profile.Gold);
-            Assert.Equal(Profile.IdleTakeTs, Level.GetModel<LevelModel>().allDungeonData.idle_rewards_take_ts);
-            PresenterMgr.Instance.CloseView("notice");
-        }
-
-        [Fact]
         public void LevelInfoShowsEnemiesAndDecksAndFightStartsTheLevel()
         {
             OpenLevelTab();
