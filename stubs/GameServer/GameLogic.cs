@@ -888,6 +888,7 @@ namespace GameServer
             int status = req.status.GetValueOrDefault();
             Require(req.group_id != null && status >= 1 && status <= 3, ErrorCode.BadRequest, "guide group " + group + " status " + status);
             mProfile.GuideGroupStatus[group] = status;
+            Console.WriteLine("[GameServer] guide group " + group + " status " + status);
             if (status >= 2 && !mProfile.GuideGroups.Contains(group))
             {
                 mProfile.GuideGroups.Add(group);
@@ -900,6 +901,7 @@ namespace GameServer
             pbId32 req = Read<pbId32>(body);
             Require(req.id != null, ErrorCode.BadRequest, "guide step without an id");
             mProfile.GuideId = req.id.Value;
+            Console.WriteLine("[GameServer] guide step " + req.id.Value);
             reply.Add(GuideStep, req);
         }
 

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using FairyGUI;
+using protobuf;
 using UnityEngine;
 using Xunit;
 
@@ -33,13 +34,35 @@ namespace Game.Tests
             StartScreen = Host.Ui.Screen();
         }
 
-        // Starts the game and logs in through the Login view once; afterwards "main" is open.
+        // Starts the game and logs in through the Login view once; afterwards "main" is open. The first login finds the
+        // guide groups finished (GuideTests walks the first one again).
         public static void LogIn()
         {
             Start();
+            if (Host.Boot.Server.Logic.Profile == null)
+                FinishGuideGroups();
             if (GameManager.Instance != null && Shown("Login/btn_login") != null)
                 Assert.True(Host.Ui.Click("Login/btn_login"));
             Assert.True(RunUntil(() => Shown("Main/time") != null, 10), "main did not open");
+        }
+
+        // A fresh profile meets the first guide group on "main": the profile is created and every group finished through
+        // the server's own requests before the game logs in.
+        static void FinishGuideGroups()
+        {
+            GameServer.GameLogic logic = Host.Boot.Server.Logic;
+            logic.Handle(GameServer.GameLogic.Login, Body(new pbLoginReq { account = "tests" }));
+            foreach (config_guide step in Data.Guides.Values)
+                logic.Handle(GameServer.GameLogic.GuideGroup, Body(new pbGuideGroupReq { group_id = step.group_id, status = GuideModel.GroupFinish }));
+        }
+
+        static byte[] Body(object message)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                ProtoBuf.Serializer.NonGeneric.Serialize(ms, message);
+                return ms.ToArray();
+            }
         }
 
         // Runs frames until the condition holds or the time runs out.
