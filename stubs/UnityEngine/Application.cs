@@ -17,7 +17,7 @@ namespace UnityEngine
             get
             {
                 if (s_PersistentDataPath == null)
-                    s_PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
+                    s_PersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "Game");
                 Directory.CreateDirectory(s_PersistentDataPath);
                 return s_PersistentDataPath;
             }
