@@ -83,7 +83,7 @@ namespace Game.Tests
             Assert.True(Host.Ui.Click("Setting/btn_sound"));
             Assert.Equal(music ? 0f : 1f, SoundMgr.Instance.BgmVolume);
             Assert.Equal(sound ? 0f : 1f, SoundMgr.Instance.FXVolume);
-            Assert.Equal(music, ((GButton)GameHost.Shown("Setting/btn_music")).selected);
+            Assert.Equal(music ? "down" : "up", ((GButton)GameHost.Shown("Setting/btn_music")).GetController("button").selectedPage);
 
             bool done = false;
             Data.StartUp(() => done = true);
