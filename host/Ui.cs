@@ -1,5 +1,6 @@
-// The host's view of the game's screens: the shown FairyGUI tree, UGUI texts and IMGUI buttons as text; clicks, long
-// presses and drags by path, taps on the fight's tiles, and messages sent to objects as Android's UnitySendMessage does.
+// The host's view of the game's screens: the shown FairyGUI tree, UGUI texts, IMGUI buttons and the audio playing as
+// text; clicks (FairyGUI objects and UGUI buttons), long presses and drags by path, taps on the fight's tiles, and
+// messages sent to objects as Android's UnitySendMessage does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,7 +17,8 @@ namespace Host
         // Runs the game for some seconds between the steps of a press, drag or tap: the host's paced frames (or a test's).
         public static Action<float> Run = Program.Wait;
 
-        // The shown FairyGUI objects (names, kinds, texts, controller pages) and the active UGUI texts.
+        // The shown FairyGUI objects (names, kinds, texts, controller pages), the active UGUI texts and buttons, and the
+        // audio sources playing at a volume above 0 (clip, volume, loop).
         public static string Screen()
         {
             var sb = new StringBuilder();
@@ -25,8 +27,14 @@ namespace Host
             foreach (GameObject go in EngineLoop.AllObjects())
             {
                 Text text = go.GetComponent<Text>();
-                if (text != null && go.activeInHierarchy && !string.IsNullOrEmpty(text.text))
-                    sb.Append("ugui ").Append(PathOf(go.transform)).Append(": \"").Append(text.text).Append("\"\n");
+                string said = text != null && !string.IsNullOrEmpty(text.text) ? ": \"" + text.text + "\"" : "";
+                bool button = go.GetComponent<Button>() != null;
+                if ((button || said.Length > 0) && go.activeInHierarchy)
+                    sb.Append("ugui ").Append(PathOf(go.transform)).Append(button ? " [Button]" : "").Append(said).Append('\n');
+                AudioSource audio = go.GetComponent<AudioSource>();
+                if (audio != null && audio.isActiveAndEnabled && audio.isPlaying && audio.volume > 0)
+                    sb.Append("audio ").Append(PathOf(go.transform)).Append(": \"").Append(audio.clip.name).Append("\" volume ")
+                        .Append(audio.volume.ToString("0.##", CultureInfo.InvariantCulture)).Append(audio.loop ? " loop\n" : "\n");
             }
             foreach (string label in GUI.buttonLabels)
                 sb.Append("gui \"").Append(label).Append("\"\n");
@@ -82,9 +90,17 @@ namespace Host
             return obj;
         }
 
+        // A FairyGUI object at PATH, else the active UGUI button at that object path (as Screen prints it): its onClick runs.
         public static bool Click(string path)
         {
             GObject obj = Find(path);
+            Button button = obj != null ? null : EngineLoop.AllObjects().Where(o => PathOf(o.transform) == path)
+                .Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.isActiveAndEnabled);
+            if (button != null)
+            {
+                button.onClick.Invoke();
+                return true;
+            }
             if (obj == null)
             {
                 Debug.LogWarning("click: nothing at " + path);

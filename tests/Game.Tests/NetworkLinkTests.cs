@@ -37,7 +37,7 @@ namespace Game.Tests
             Assert.True(GameHost.RunUntil(() => ShownTip() != null, 3f), "no net tip");
             Assert.Equal(Data.GetLanguage("nettips_1"), ShownTip());
             Assert.Null(GameHost.Shown("Main/time"));
-            NetTips.Inst.OnConfirm();
+            Assert.True(Host.Ui.Click("NetTips(Clone)/Win/Btn1"));
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Main/time") != null, 10), "main did not open after the reconnect");
             Assert.Null(ShownTip());
             GameHost.RunUntil(() => false, 1f);
