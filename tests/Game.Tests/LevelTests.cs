@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using FairyGUI;
 using protobuf;
 using Xunit;
@@ -121,6 +122,48 @@ namespace Game.Tests
             Assert.Equal(1, Level.GetChapterBoxNum(Chapter));
             PresenterMgr.Instance.CloseView("notice");
             Assert.True(Host.Ui.Click("ChapterBox/btn_close"));
+        }
+
+        [Fact]
+        public void TheIdleRewardGrowsWithTimeAndIsClaimed()
+        {
+            OpenLevelTab();
+            // The rate is the last cleared level's: the server's cleared levels are pinned (none) until the claim.
+            SortedDictionary<int, int> cleared;
+            lock (Host.Boot.Server.Logic.SyncRoot)
+            {
+                cleared = new SortedDictionary<int, int>(Profile.LevelStars);
+                Profile.LevelStars.Clear();
+                Profile.IdleTakeTs = TimeManager.Instance.ServerTimeStamp - 150;
+            }
+            Assert.True(Host.Ui.Click("Level/btn_offline"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine/rewardlist/0") != null, 5));
+            int twoMinutes = int.Parse(GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text);
+            Assert.Equal("collecting", ((GComponent)GameHost.Shown("LevelOffLine")).GetController("full").selectedPage);
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", GameHost.Shown("LevelOffLine/time").text);
+            Assert.True(Host.Ui.Click("LevelOffLine/btn_close"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine") == null, 2));
+
+            lock (Host.Boot.Server.Logic.SyncRoot)
+                Profile.IdleTakeTs = TimeManager.Instance.ServerTimeStamp - 630;
+            Assert.True(Host.Ui.Click("Level/btn_offline"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine/rewardlist/0/propnum01") != null
+                && GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text != twoMinutes.ToString(), 5));
+            int tenMinutes = int.Parse(GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text);
+            Assert.Equal(5 * twoMinutes, tenMinutes);
+
+            long gold = (long)Profile.Gold;
+            Assert.True(Host.Ui.Click("LevelOffLine/btn_get"));
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine") == null, 5), "the claim did not close the pop-up");
+            lock (Host.Boot.Server.Logic.SyncRoot)
+            {
+                Profile.LevelStars.Clear();
+                foreach (var level in cleared)
+                    Profile.LevelStars[level.Key] = level.Value;
+            }
+            Assert.Equal(gold + tenMinutes, (long)Profile.Gold);
+            Assert.Equal(Profile.IdleTakeTs, Level.GetModel<LevelModel>().allDungeonData.idle_rewards_take_ts);
+            PresenterMgr.Instance.CloseView("notice");
         }
 
         [Fact]
