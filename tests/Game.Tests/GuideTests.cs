@@ -42,7 +42,8 @@ namespace Game.Tests
             Assert.True(GameHost.RunUntil(() => Profile.GuideId == 101 && Profile.GuideGroupStatus[1] == GuideModel.GroupStart, 2));
 
             Assert.True(Host.Ui.Click("Main/navigationbar/4"));
-            Assert.True(GameHost.RunUntil(() => Focused("Main/navigationbar/2"), 5), "the step did not advance");
+            // The manual tab closes "level" once "manual" has opened; until then the level tab's click finds "level" open.
+            Assert.True(GameHost.RunUntil(() => Focused("Main/navigationbar/2") && GameHost.Shown("Level") == null, 5), "the step did not advance");
 
             Assert.True(Host.Ui.Click("Main/navigationbar/2"));
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Guide") == null && GuideManager.Instance.CheckGroupFinish(1), 5));
