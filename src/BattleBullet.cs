@@ -177,7 +177,7 @@ public class BattleBullet : GameActor
                     config_effect ec = Data.AllEffects[_config_data.attr.explode_fx.effect_id];
                     ResMgr.Instance.LoadGameObject(ec.eff_path,delegate (GameObject obj)
                     {
-                        obj.transform.parent = MapFight.Instance.mapData.gameObject.transform;
+                        obj.transform.parent = GameObject.Find("GameMap").transform;
                         obj.transform.position = bulletTarget;
                         if (_config_data.attr.explode_fx.effect_show_time > 0)
                         {
@@ -199,7 +199,7 @@ public class BattleBullet : GameActor
                         config_effect ec = Data.AllEffects[_config_data.attr.explode_fx.effect_id];
                          ResMgr.Instance.LoadGameObject(ec.eff_path,delegate (GameObject obj)
                          {
-                             obj.transform.parent = MapFight.Instance.mapData.gameObject.transform;
+                             obj.transform.parent = GameObject.Find("GameMap").transform;
                              obj.transform.position = bulletTarget;
                              if (_config_data.attr.explode_fx.effect_show_time > 0)
                              {
@@ -635,7 +635,7 @@ public class BattleBullet : GameActor
     }
     public void DestroyButtle()
     {
-        MapFight.Instance.RemoveActor(this);
+        GameMap.Instance.RemoveActor(this);
         ObjectMgr.Destroy(this);
     }
 }

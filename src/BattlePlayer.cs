@@ -144,6 +144,13 @@ public class BattlePlayer : ObjectBase
         }
         #endregion
 
+        // Cost and the pause meter belong to a fight; a map that is not a MapFight (the skill
+        // editor's) has neither.
+        if (MapFight.Instance == null)
+        {
+            return;
+        }
+
         #region 费用计算以及战斗内逻辑处理
         //如果是本地玩家
         if (isLocalPlayer)

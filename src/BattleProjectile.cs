@@ -95,7 +95,7 @@ public class BattleProjectile : GameActor
             
             ResMgr.Instance.LoadGameObject(effect.eff_path, (GameObject obj) =>
             {
-                obj.transform.parent = MapFight.Instance.mapData.gameObject.transform;
+                obj.transform.parent = GameObject.Find("GameMap").transform;
                 obj.transform.position = bulletTarget;
                 // A show time of zero or less leaves the explosion object in the scene.
                 if (_config_data.explode_fx.effect_show_time > 0f)

@@ -1417,8 +1417,8 @@ public abstract class GameBattler : GameActor
         });
     }
     /// <summary>
-    /// Places the effect in world space under the fight map instead of on the battler, so it does
-    /// not follow the battler.
+    /// Places the effect in world space under the map's GameMap object (the fight's level object)
+    /// instead of on the battler, so it does not follow the battler.
     /// </summary>
     public void PlayEffect(string path, Vector3 pos, float time, float action_time, System.Action<GameBattler> onPlayEffectComplete = null)
     {
@@ -1426,7 +1426,7 @@ public abstract class GameBattler : GameActor
         {
             if (go != null)
             {
-                go.transform.parent = MapFight.Instance.mapData.gameObject.transform;
+                go.transform.parent = GameObject.Find("GameMap").transform;
                 go.transform.position = pos;
                 effects.Add(go);
                 if (time > 0)

@@ -16,7 +16,7 @@ public class GameEnemy : GameBattler
 
     private int _maxHp;
 
-    private config_enemy _data;
+    public config_enemy _data;
 
     public bool _Init
     {

@@ -30,7 +30,7 @@ public class GameMapSkillEditor : GameMap {
      private void InitScene () {
 
      	// Every child of GameMap must have a table_game_actor whose className resolves with
-     	// Type.GetType.
+     	// Type.GetType; SkillEditorEngine.InitActor gives each actor its row and the map data.
      	GameObject map = GameObject.Find ("GameMap");
         
         
@@ -40,7 +40,7 @@ public class GameMapSkillEditor : GameMap {
     	    table_game_actor tab = map.transform.GetChild(i).GetComponent<table_game_actor>();
             GameActor actor = ObjectMgr.Create (Type.GetType (tab.className)) as GameActor;
     	    AddActor(actor);
-    		actor.Init(tab);
+    		SkillEditorEngine.Instance.InitActor(this, actor, tab);
     	}
 
         // The scene needs at least one BattleHero. Its hp and maxHp come from the map settings.

@@ -32,7 +32,10 @@ public class MapData : ObjectBase
         // InitMapTile places holders at CenterPos, so it must run last.
         InitPathFinding();
         InitMapData();
-        InitMapTile();
+        // The tile holders belong to a fight (MapFight's level object and local player); a map
+        // that is not a MapFight, such as the skill editor's, has none.
+        if (MapFight.Instance != null)
+            InitMapTile();
     }
 
     public void Release()

@@ -59,8 +59,8 @@ public class PlayerController : FightController
 	{
 		base.Update(delta);
         // Input is ignored while paused, unless the pause is the cache pause used while dragging,
-        // and also during a result screen or the boss-coming pause.
-        if (MapFight.Instance.isGamePause && !MapFight.Instance.isCachePause || GameMap.Instance.isGameResult || MapFight.Instance.isBossComingPause)
+        // and also during a result screen or the boss-coming pause, and on a map that is not a fight.
+        if (MapFight.Instance == null || MapFight.Instance.isGamePause && !MapFight.Instance.isCachePause || GameMap.Instance.isGameResult || MapFight.Instance.isBossComingPause)
         {
             return;
         }

@@ -1,5 +1,6 @@
 /// <summary>
-/// Every update, every hero tries the debug skill, so it is recast whenever UseSkill allows.
+/// Every update, every hero tries the debug skill, so it is recast whenever UseSkill allows; each
+/// cast is logged.
 /// </summary>
 public class SkillEditorPlayerController : PlayerController
 {
@@ -8,7 +9,10 @@ public class SkillEditorPlayerController : PlayerController
         base.Update(deltaTime);
         for (int i = 0; i < player.HeroList.Count; i++)
         {
-            player.HeroList[i].UseSkill(TinySkill.SkillEditorEngine.Instance.debug_skill_id);
+            if (player.HeroList[i].UseSkill(TinySkill.SkillEditorEngine.Instance.debug_skill_id))
+            {
+                UnityEngine.Debug.Log("SkillEditor: " + player.HeroList[i].gameObject.name + " casts skill " + TinySkill.SkillEditorEngine.Instance.debug_skill_id);
+            }
         }
     }
 }
