@@ -62,10 +62,9 @@ public class BattleBullet : GameActor
             {
                 bulletType |= BulletType.Catapult;
                 var item = extms[i].extParams[0].ToString();
-                // Count and range both parse the first ext parameter, so the bounce range always
-                // equals the bounce count.
+                // The first ext parameter is the bounce count, the second the bounce range.
                 catapultNum = float.Parse(item);
-                var item2 = extms[i].extParams[0].ToString();
+                var item2 = extms[i].extParams[1].ToString();
                 catapultRange = float.Parse(item2);
             }
             else if (extms[i].type == BulletType.Penetrate)

@@ -657,7 +657,7 @@ public class BattlePlayer : ObjectBase
             {
                 if (_controller != null)
                 {
-                    _controller.SendAction(new DragHeroAction { heroId = hero._data.id, step = hero._data.level, troopIndex = hero.troopsIndex, level = hero.level, holderIndex = holderIndex, mapId = map.ID });
+                    _controller.SendAction(new DragHeroAction { heroId = hero.pid, step = hero._data.level, troopIndex = hero.troopsIndex, level = hero.level, holderIndex = holderIndex, mapId = map.ID });
                 }
             }
             else
@@ -672,7 +672,7 @@ public class BattlePlayer : ObjectBase
         {
             if (_controller != null)
             {
-                _controller.SendAction(new DragHeroAction { heroId = hero._data.id, step = hero._data.level, troopIndex = hero.troopsIndex, level = hero.level, holderIndex = holderIndex, mapId = map.ID });
+                _controller.SendAction(new DragHeroAction { heroId = hero.pid, step = hero._data.level, troopIndex = hero.troopsIndex, level = hero.level, holderIndex = holderIndex, mapId = map.ID });
             }
         }
     }
@@ -746,7 +746,7 @@ public class BattlePlayer : ObjectBase
             {
                 if (_controller != null)
                 {
-                    _controller.SendAction(new DragHeroStarLvUpAction { heroId = hero._data.id, step = hero._data.level, troopIndex = hero.troopsIndex, holderIndex = holderIndex, mapId = map.ID });
+                    _controller.SendAction(new DragHeroStarLvUpAction { heroId = hero.pid, step = hero._data.level, troopIndex = hero.troopsIndex, holderIndex = holderIndex, mapId = map.ID });
                 }
             }
             else
@@ -761,7 +761,7 @@ public class BattlePlayer : ObjectBase
         {
             if (_controller != null)
             {
-                _controller.SendAction(new DragHeroStarLvUpAction { heroId = hero._data.id, step = hero._data.level, troopIndex = hero.troopsIndex, holderIndex = holderIndex, mapId = map.ID });
+                _controller.SendAction(new DragHeroStarLvUpAction { heroId = hero.pid, step = hero._data.level, troopIndex = hero.troopsIndex, holderIndex = holderIndex, mapId = map.ID });
             }
         }
     }

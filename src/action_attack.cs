@@ -20,7 +20,7 @@ public class action_attack : action_processor
             List<GameBattler> targetsBM = _effect.skill.SkillTargets;
             if (_effect.skill.IsRandomTarget)//当随机类型时随机取相应个数的目标
             {
-                targetsBM.Sort((a, b) => { return RandomManager.Range(-1, 1); });
+                targetsBM.Sort((a, b) => { return RandomManager.Range(-1, 2); });
                 // Only when there are more targets than RandmonTargetNum are the first
                 // RandmonTargetNum taken after shuffling. For example, 5 targets with a count of 3
                 // hit 3, while 2 targets with a count of 3 fall to the else branch and both are
@@ -166,7 +166,7 @@ public class action_attack : action_processor
             List<GameBattler> targetsBM = _effect.skill.SkillTargets;
             if (_effect.skill.IsRandomTarget)//当随机类型时随机取相应个数的目标
             {
-                targetsBM.Sort((a, b) => { return RandomManager.Range(-1, 1); });
+                targetsBM.Sort((a, b) => { return RandomManager.Range(-1, 2); });
                 // Same rule: a random subset is taken only when targets outnumber
                 // RandmonTargetNum.
                 if (targetsBM != null && targetsBM.Count > 0 && targetsBM.Count > _effect.skill.RandmonTargetNum)

@@ -85,7 +85,7 @@ public class action_choose_target : action_processor
 
                         if (data.order == AIPriorityOrder.HpGreater)
                         {
-                            targets = user.aiCtrl.CalTargetWithHP(s.id);
+                            targets = user.aiCtrl.CalTargetWithHP(s.id, false);
                         }
 
                         if (data.order == AIPriorityOrder.HpLess)

@@ -84,7 +84,7 @@ namespace BT2
                     }
                     if (target == AIPriorityType.WithBuff)
                     {
-                        results1 = _user.aiCtrl.CalTargetWithBuffInfo(skill.id, int.Parse(p[0]));
+                        results1 = _user.aiCtrl.CalTargetWithBuffInfo(skill.id, int.Parse(p[0]), false);
                         results2 = _user.aiCtrl.CalTargetWithBuffInfo(skill.id, int.Parse(p[0]), true);
                     }
                     // The two lists are swapped relative to WithBuff, so targets without the buff
@@ -92,7 +92,7 @@ namespace BT2
                     if (target == AIPriorityType.WithoutBuff)
                     {
                         results1 = _user.aiCtrl.CalTargetWithBuffInfo(skill.id, int.Parse(p[0]), true);
-                        results2 = _user.aiCtrl.CalTargetWithBuffInfo(skill.id, int.Parse(p[0]));
+                        results2 = _user.aiCtrl.CalTargetWithBuffInfo(skill.id, int.Parse(p[0]), false);
                     }
                     if (results1 != null)
                     {
