@@ -82,9 +82,10 @@ public partial class FightStage : GameStage
                 return;
             }
             fsp = fp.allStage[fp.curStageIndex] as FightStageProcess;
-            // The next stage starts only when the current one has run past its lifetime. Stages
-            // overlap, because the old one stays in the running list until CheckFinish removes it.
-            if (fsp.ExitTime > fsp.LifeTime)
+            // The next stage starts once the current one has reached its lifetime, the same test that
+            // finishes it. Stages overlap, because the old one stays in the running list until
+            // CheckFinish removes it.
+            if (fsp.ExitTime >= fsp.LifeTime)
             {
                 fp.curStageIndex++;
                 if (fp.curStageIndex >= fp.allStage.Count)

@@ -169,7 +169,9 @@ public class FightView : BaseView
         starlv_cost = btnStarLv.GetChild("costnum").asTextField;
         reback_cost = btnCancel.GetChild("costnum").asTextField;
 
-        BtnBg.onClick.Add(() =>
+        // "fight" opens twice (hidden while loading, then shown), so the handlers are set, not
+        // added, and each click runs once.
+        BtnBg.onClick.Set(() =>
         {
             if (isShowMonsterComing)
             {
@@ -181,7 +183,7 @@ public class FightView : BaseView
             }
            
         });
-        btnMenu.onClick.Add(() =>
+        btnMenu.onClick.Set(() =>
         {
             if (isShowMonsterComing)
             {
@@ -197,12 +199,12 @@ public class FightView : BaseView
 
            
         });
-        bottom.onDrop.Add((context) =>
+        bottom.onDrop.Set((context) =>
         {
             SoundMgr.Instance.PlaySoundEffect(181007);
             UIDragManager.inst.Cancel();
         });
-        cachePauseBtn.onClick.Add(() =>
+        cachePauseBtn.onClick.Set(() =>
         {
             if (isShowMonsterComing)
             {
@@ -215,12 +217,12 @@ public class FightView : BaseView
             
             ChangeCachePauseState();
         });
-        resumeBtn.onClick.Add(() =>
+        resumeBtn.onClick.Set(() =>
         {
             pausePopCtrl.SetSelectedIndex(0);
             GameMap.Instance.ResumeAll();
         });
-        exitBtn.onClick.Add(() =>
+        exitBtn.onClick.Set(() =>
         {
             pausePopCtrl.SetSelectedIndex(0);
             GameMap.Instance.ResumeAll();
@@ -229,7 +231,7 @@ public class FightView : BaseView
             MapFight.Instance.localPlayer.onHpChange -= OnHpChange;
             GameMap.Instance.EndMap();
         });
-        againBtn.onClick.Add(() =>
+        againBtn.onClick.Set(() =>
         {
             GameMap.Instance.ResumeAll();
             MapFight.Instance.AgainGame();
@@ -334,7 +336,7 @@ public class FightView : BaseView
             goldAniT.visible = true;
             goldAniT.GetChild("crystal").asTextField.text = string.Format("+{0}", val);
 
-            goldAniK.GetTransition("t0").Play(() =>
+            goldAniT.GetTransition("t0").Play(() =>
             {
                 goldAniT.visible = false;
             });

@@ -47,12 +47,12 @@ public partial class FightWave : GameWave
                 return;
             }
 
-            // The next group opens once the newest one has passed its lifetime. The groups run one
-            // after another, but their end checks can overlap.
+            // The next group opens once the newest one has reached its lifetime, the same test that
+            // finishes it. The groups run one after another, but their end checks can overlap.
             if (fw.curProcessIndex < fw.allGameProcess.Count)
             {
                 fwp = fw.allGameProcess[fw.curProcessIndex] as FightWaveProcess;
-                if (fwp.ExitTime > fwp.LifeTime)
+                if (fwp.ExitTime >= fwp.LifeTime)
                 {
                     fw.StartOneGroup();
                 }

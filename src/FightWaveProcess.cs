@@ -15,7 +15,6 @@ public class FightWaveProcess : WaveProcess
         config = cfg;
         enemyId = enemy_id;
         Data.Enemys.TryGetValue(enemy_id, out monsterCfg);
-        Init();
     }
     public override void Init()
     {
@@ -146,7 +145,7 @@ public class FightWaveProcess : WaveProcess
         Vector2Int xy = Vector2Int.zero;
 
         // spawn_offset and spawn_time are indexed by enemy, so each needs at least enemy_count
-        // entries, even when random ranges are set.
+        // entries unless it is empty and its axis random.
         for (int i = 0; i < config.enemy_count; i++)
         {
             //获取一个敌人
@@ -155,8 +154,9 @@ public class FightWaveProcess : WaveProcess
             GameEnemySpawnParam param = new GameEnemySpawnParam();
             //读取配置
             {
-                _x = config.spawn_offset[i];
-                _y = config.spawn_time[i];
+                // A random axis has no configured values (its list is empty) and counts as -1.
+                _x = is_random_x ? -1 : config.spawn_offset[i];
+                _y = is_random_y ? -1 : config.spawn_time[i];
                 // A value of -1 or any negative value, or a random axis, takes that coordinate
                 // from the pool. Each draw removes the slot, so two enemies never share a
                 // lane-and-time pair.
@@ -200,8 +200,9 @@ public class FightWaveProcess : WaveProcess
             //设置敌人前置条件
             param.pos = new Vector2Int(pos.x + _x, pos.y);
             // The final time is the configured time plus the time offset, in tenths of a second,
-            // matching the exitTime * 10 check in UpdateLogic.
-            param.time = config.spawn_time[i] + _y;
+            // matching the exitTime * 10 check in UpdateLogic; a random time axis has no configured
+            // time.
+            param.time = (is_random_y ? 0 : config.spawn_time[i]) + _y;
             ge.SpawnParam = param;
             allEnemy.Add(ge);
         }

@@ -273,8 +273,8 @@ public class GameEnemy : GameBattler
         data.actionOnTriggerEnter -= OnTriggerEnter;
         mapData.pathFinding.onPathChange -= OnMapChange;
         stage.RemoveEnemy(this);
-        // The pool key here is "enemy" + id, while LoadModel looks models up by id alone.
-        Singleton<GameObjectPoolManager>.Instance.RemoveGameObject("enemy" + _data.id, model);
+        // The model goes back to the pool named by the id, the one LoadModel takes it from.
+        Singleton<GameObjectPoolManager>.Instance.RemoveGameObject(_data.id + "", model);
         base.OnDestroy();
     }
     

@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// The game's start, on the object of scene "Login": it stays across scene loads, brings up ResMgr,
 /// SoundMgr and NetTips, loads the settings and the config, registers the presenters and opens the
-/// Login view; every frame it ticks the presenters, the timers, the network and the current map.
+/// Login view; every frame it ticks the presenters, the timers, the network and, through
+/// LockstepManager, the current map.
 /// </summary>
 public class GameManager : MonoBehaviour
 {
@@ -37,10 +38,7 @@ public class GameManager : MonoBehaviour
         TimeManager.Instance.Update(Time.deltaTime, Time.realtimeSinceStartup);
         GameNetManager.ProcessPackets();
         GameNetManager.UpdateLogic(Time.deltaTime);
-        if (GameMap.Instance != null)
-        {
-            GameMap.Instance.UpdateLogic(Time.deltaTime);
-        }
+        LockstepManager.instance.Update(Time.deltaTime);
     }
 
     private void OnApplicationPause(bool pause)

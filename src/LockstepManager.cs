@@ -28,6 +28,21 @@ public class LockstepManager
     public FrameModel mode = FrameModel.InstantFrame;
     public int LockStepTurnID = FirstLockStepTurnID;
 
+    private float _gathered;
+
+    /// <summary>
+    /// The per-frame tick: real time gathers, and each CurrFrameLength of it runs one logic frame.
+    /// </summary>
+    public void Update(float delta)
+    {
+        _gathered += delta;
+        while (_gathered >= CurrFrameLength)
+        {
+            _gathered -= CurrFrameLength;
+            LogicFrame();
+        }
+    }
+
     /// <summary>
     /// Advances the battle by one logic frame: the time line steps and the current map ticks.
     /// </summary>

@@ -69,6 +69,8 @@ public class MapFight : GameMap
     public override void StartMap(int id)
     {
         this.levelId = id;
+        TimeLine.Reset();
+        Singleton<PendingActionManager>.Instance.PrepareForStart();
         State.Start("Loading");
         game_time = 0;
         
