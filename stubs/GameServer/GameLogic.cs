@@ -722,6 +722,7 @@ namespace GameServer
             int id = req.dungeon_id.GetValueOrDefault();
             int star = req.star.GetValueOrDefault();
             config_level level = LevelRow(id, false);
+            Console.WriteLine("[GameServer] level settle (" + DungeonSettle + ") " + id + ", star " + star);
             pbDungeonSettleAck ack = new pbDungeonSettleAck();
             if (star > 0)
             {
@@ -861,6 +862,7 @@ namespace GameServer
             int star = req.star.GetValueOrDefault();
             int score = req.score.GetValueOrDefault();
             config_level level = LevelRow(id, true);
+            Console.WriteLine("[GameServer] challenge settle (" + ChallengeSettle + ") " + id + ", star " + star + ", score " + score);
             pbChallengeSettleAck ack = new pbChallengeSettleAck();
             if (star > 0)
             {

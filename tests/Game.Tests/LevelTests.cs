@@ -45,18 +45,20 @@ namespace Game.Tests
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Level/levellist") != null, 5), "level did not open");
         }
 
-        static void BackToMain()
+        // Waits for the started fight to show its view, once its loading transition has ended, and
+        // leaves it as the pause menu's exit does.
+        internal static void BackToMain()
         {
-            // The loading transition tears the views down; the fight's scene is the fight's part, so
-            // the test ends the transition as the loaded map does and leaves the map.
-            GameHost.RunUntil(() => GameHost.Shown("Main") == null, 3);
-            TransitionManager.inst.TransitionEnd(() => TransitionManager.inst.Destroy());
-            GameHost.RunUntil(() => false, 1);
-            GameMap.Instance.DestroyMap();
-            GameHost.RunUntil(() => false, 0.5f);
-            PresenterMgr.Instance.CloseAllViews();
-            PresenterMgr.Instance.OpenView("main", false);
-            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Main/time") != null, 10), "main did not come back");
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Fight") != null && GameHost.Shown("Transitions") == null, 20), "the fight did not open");
+            GameMap.Instance.EndMap();
+            WaitForMain();
+        }
+
+        // Main is back once its tab has ended the transition and its music has faded in.
+        internal static void WaitForMain()
+        {
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Main/time") != null && GameHost.Shown("Transitions") == null
+                && SoundMgr.Instance.Clips.Exists(c => c.Id == 180001 && c.AudioSrc != null && c.AudioSrc.volume >= c.Volume), 10), "main did not come back");
         }
 
         [Fact]

@@ -18,8 +18,8 @@ namespace Game.Tests
 
             Assert.True(Host.Ui.Send("UsdkSDKCallBack", "OnLogout", "{}"));
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Login/btn_login") != null, 5), "Login did not open");
-            Assert.StartsWith("Login [", Host.Ui.Screen());
-            Assert.Single(FairyGUI.GRoot.inst._children, c => c.visible);
+            // A fight's end leaves the common background shown behind every view.
+            Assert.Equal("Login", Assert.Single(FairyGUI.GRoot.inst._children, c => c.visible && c.name != "Background").name);
             Assert.False(Singleton<TinySDKInterface>.Instance.HasSDKAccount());
 
             GameHost.LogIn();
