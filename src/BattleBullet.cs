@@ -9,7 +9,9 @@ public class BattleBullet : GameActor
 {
     config_action_bullet_shoot _config_data;
     config_skill_frame _frame;
-    private RaycastHit[] hits = new RaycastHit[5];
+    // The sweep also reports the shooter's own side overlapping its start (enemies crowd one tile
+    // in front of a block), so the buffer leaves room past them for the first opponent.
+    private RaycastHit[] hits = new RaycastHit[32];
     private List<GameBattler> curTargets = new List<GameBattler>();
 
     GameBattler _user;

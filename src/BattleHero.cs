@@ -199,8 +199,9 @@ public class BattleHero : GameBattler
             }
 
             // Assumes the model has a SkinnedMeshRenderer; .material gives a per-renderer copy, so
-            // the hit flash affects only this hero.
-            mat = model.GetComponentInChildren<SkinnedMeshRenderer>().material;
+            // the hit flash affects only this hero. Pooled heroes are inactive when their model
+            // arrives, so inactive children are searched too.
+            mat = model.GetComponentInChildren<SkinnedMeshRenderer>(true).material;
             point = model.transform.Find("point");
            
             // Only battling heroes get the born state, AI and effects; other instances just show
