@@ -65,11 +65,11 @@ namespace Host
             return 0;
         }
 
-        // Runs one frame and sleeps until its real time has passed.
-        internal static void RunFrame()
+        // Runs one frame (of FrameTime unless given) and sleeps until its real time has passed.
+        internal static void RunFrame(float frameTime = FrameTime)
         {
-            EngineLoop.Frame(FrameTime);
-            s_NextFrame += FrameTime;
+            EngineLoop.Frame(frameTime);
+            s_NextFrame += frameTime;
             double ahead = s_NextFrame - s_Clock.Elapsed.TotalSeconds;
             if (ahead > 0)
                 Thread.Sleep(TimeSpan.FromSeconds(ahead));

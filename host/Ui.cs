@@ -122,9 +122,13 @@ namespace Host
             return Stage.inst.SimulateTouchEnd();
         }
 
+        // The fight reads Unity's mouse in its logic frames, 30 a second (Unity's frame rate on a phone): a press or a
+        // release on the world lasts one frame of that length, so that a logic frame sees it.
+        public static Action PhoneFrame = () => Program.RunFrame(1f / 30f);
+
         // "PATH tile N" or "PATH X Y" (screen pixels, origin bottom left as Unity's Input): the finger goes down on the
         // object, moves to the tile's screen position or to X Y over a few frames (FairyGUI's touch and Unity's mouse
-        // together), and goes up there.
+        // together), and goes up there. PATH "tile M" starts on tile M's screen point (the world, e.g. a placed hero).
         public static bool Drag(string arg)
         {
             string[] w = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -134,18 +138,25 @@ namespace Host
             Vector2? to = w[w.Length - 2] == "tile"
                 ? TilePoint(int.Parse(w[w.Length - 1]))
                 : new Vector2(float.Parse(w[w.Length - 2], CultureInfo.InvariantCulture), float.Parse(w[w.Length - 1], CultureInfo.InvariantCulture));
-            GObject obj = Find(path);
-            if (obj == null || to == null || !Stage.inst.SimulateTouchBegin(obj))
+            bool world = w.Length == 4 && w[0] == "tile";
+            Vector2? start = world ? TilePoint(int.Parse(w[1])) : null;
+            GObject obj = world ? null : Find(path);
+            if (to == null || (world ? start == null : obj == null || !Stage.inst.SimulateTouchBegin(obj)))
             {
                 Debug.LogWarning("drag: nothing to drag at " + path + " or no place " + arg);
                 return false;
             }
+            if (world)
+                Stage.inst.SimulateTouchBegin(new Vector2(start.Value.x, UnityEngine.Screen.height - start.Value.y));
             Vector2 touch = Stage.inst.GetTouchPosition(0);
             Vector2 from = new Vector2(touch.x, UnityEngine.Screen.height - touch.y);
             Input.SetMouse(from, true);
             // Input takes one queued mouse state a frame: the press lands first, so each step's move is Unity's mouse
             // position in the frame its touch move is dispatched.
-            Run(1f / 60f);
+            if (world)
+                PhoneFrame();
+            else
+                Run(1f / 60f);
             const int Steps = 10;
             for (int i = 1; i <= Steps; i++)
             {
@@ -157,11 +168,14 @@ namespace Host
             }
             Stage.inst.SimulateTouchEnd();
             Input.SetMouse(to.Value, false);
-            Run(1f / 60f);
+            if (world)
+                PhoneFrame();
+            else
+                Run(1f / 60f);
             return true;
         }
 
-        // A tap on the world at the tile's screen position: the mouse goes down and up on separate frames.
+        // A tap on the world at the tile's screen position: the mouse goes down and up on separate (phone) frames.
         public static bool TapTile(int index)
         {
             Vector2? at = TilePoint(index);
@@ -172,7 +186,8 @@ namespace Host
             }
             Input.SetMouse(at.Value, true);
             Input.SetMouse(at.Value, false);
-            Run(2f / 60f);
+            PhoneFrame();
+            PhoneFrame();
             return true;
         }
 

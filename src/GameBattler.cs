@@ -1087,6 +1087,9 @@ public abstract class GameBattler : GameActor
             headBar.OnDestroy();
             headBar = null;
         }
+        // A battler gone before the fight package loaded (the skill editor's) no longer waits to
+        // make its head bar.
+        MessageCenter.RemoveMsgListener("fight", OnLoadFightPackageCompleted);
         mapData = null;
         RemoveAllEffect();
         base.OnDestroy();

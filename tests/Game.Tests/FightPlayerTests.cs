@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using System.Linq;
+using protobuf;
+using TinySkill;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The player's side of level 1-1 (see FightTests). The first deck is saved with the cards a test plays, so the hand
+    // holds exactly those cards, and is put back at the end.
+    public class FightPlayerTests
+    {
+        static TeamModel Team => PresenterMgr.Instance.GetPresenter<TeamPresent>("team").GetModel<TeamModel>();
+
+        static BattlePlayer Player => MapFight.Instance.localPlayer;
+
+        static List<int> StartLevel(params int[] cards)
+        {
+            GameHost.LogIn();
+            List<int> before = new List<int>(Team.GetDeck(1).card_list);
+            SaveDeck(cards);
+            PresenterMgr.Instance.GetPresenter<LevelPresent>("level").GetModel<LevelModel>().C2S_DungeonStart(16010001, 0, false);
+            Assert.True(GameHost.RunUntil(() => MapFight.Instance != null && MapFight.Instance.Find<GameEnemy>().Count > 0, 20), "no enemy came");
+            return before;
+        }
+
+        static void SaveDeck(IEnumerable<int> cards)
+        {
+            pbCardDeck deck = Team.GetDeck(1);
+            deck.card_list.Clear();
+            deck.card_list.AddRange(cards);
+            Team.C2S_CardDeck(deck);
+            Assert.True(GameHost.RunUntil(() => Host.Boot.Server.Logic.Profile.GetDeck(1).card_list.SequenceEqual(deck.card_list), 5));
+        }
+
+        static void Leave(List<int> deck)
+        {
+            LevelTests.BackToMain();
+            SaveDeck(deck);
+        }
+
+        // The hand slot that holds the card (FightView keeps the card id first in the slot's data), once it is there and
+        // affordable.
+        static string Card(int id)
+        {
+            string slot = null;
+            Assert.True(GameHost.RunUntil(() => Player.Cost >= Data.Cards[id].battle_cost[0] && (slot = Enumerable.Range(1, 4).Select(i => "Fight/HeroCard_0" + i)
+                .FirstOrDefault(p => GameHost.Shown(p) is FairyGUI.GObject o && o.visible && o.data is int[] d && d[0] == id)) != null, 10), "card " + id + " not in hand");
+            return slot;
+        }
+
+        static BattleHero Place(int card, int tile)
+        {
+            Assert.True(Host.Ui.Drag(Card(card) + " tile " + tile));
+            Assert.True(GameHost.RunUntil(() => Player.GetHero(tile) != null, 3), "no hero on tile " + tile);
+            return Player.GetHero(tile);
+        }
+
+        [Fact]
+        public void DraggingACardOntoATilePlacesItsTroopInItsShapeForItsCost()
+        {
+            List<int> deck = StartLevel(10010004);
+            int spent = 0, last = Player.Cost;
+            BattlePlayer.CostChange count = c => { spent += c < last ? last - c : 0; last = c; };
+            Player.onCostChange += count;
+            BattleHero pivot = Place(10010004, 25);
+            Player.onCostChange -= count;
+
+            // The spearman's troop (card_unit queue[0], troops_2): the pivot and one member at x + 1.
+            TroopsEditor.Troops troop = Data.GetTroopByQueue(10010004, 1, Data.GetCardUnit(10010004, 1).queue[0]);
+            Assert.Equal(new[] { "2,5", "3,5" }, Player.HeroList.Select(h => h.TilePos.x + "," + h.TilePos.y).OrderBy(p => p));
+            Assert.True(pivot.IsPovit);
+            Assert.Same(pivot, Player.GetHero(35).Povit);
+            Assert.Equal(Data.Cards[10010004].battle_cost[troop.GetTroopsPeoNum() - 1], spent);
+            Leave(deck);
+        }
+
+        [Fact]
+        public void TheSameCardStarsAHeroUpAndItsSkillHitsAnEnemy()
+        {
+            List<int> deck = StartLevel(10010001);
+            BattleHero hero = Place(10010001, 25);
+            // Once the card is back in the hand (its slot's arrival done) the battle menu would offer the star-up too.
+            Assert.True(GameHost.RunUntil(() => ((FightView)PresenterMgr.Instance.GetView("fight")).IsCanStarLv(hero), 10));
+            Assert.True(Host.Ui.Drag(Card(10010001) + " tile 25"));
+            Assert.True(GameHost.RunUntil(() => hero.StartLv == 2, 3), "no star-up");
+
+            // The swordsman's star-2 skill hits every enemy in range for its attack times the frame's ratio.
+            config_action_attack hit = SkillData.GetSkill(13000101).frames.Select(f => f.data).OfType<config_action_attack>().First();
+            Dictionary<GameEnemy, int> hp = null;
+            Assert.True(GameHost.RunUntil(() =>
+            {
+                if (hero.state.id != EState.Skill)
+                    hp = MapFight.Instance.Find<GameEnemy>().ToDictionary(e => e, e => e.hp);
+                return hp.Any(e => e.Key.hp == e.Value - (int)(hero.attack() * hit.dmg_radio));
+            }, 20), "the skill hit no enemy");
+            Leave(deck);
+        }
+
+        [Fact]
+        public void ASkillCardStunsABuffLowersDefenceAndLowHpRaisesTheSwordsmansAttack()
+        {
+            List<int> deck = StartLevel(10010001, 10020001);
+            BattleHero hero = Place(10010001, 25);
+
+            GameEnemy enemy = null;
+            string card = Card(10020001);
+            Assert.True(GameHost.RunUntil(() => (enemy = MapFight.Instance.FindOne<GameEnemy>(e => !e._dead && e.GetMapPoint().y >= 2 && e.GetMapPoint().y <= 6)) != null, 10));
+            int hp = enemy.hp;
+            Assert.True(Host.Ui.Drag(card + " tile " + (enemy.GetMapPoint().x * 10 + enemy.GetMapPoint().y)));
+            Assert.True(GameHost.RunUntil(() => enemy.HasState(GameBattlerState.Stop), 2), "no stun");
+            Assert.True(hp - enemy.hp >= 150);
+
+            // The armour break (buff 15000002): defence times 1 + def_factor.
+            int def = enemy.defense();
+            enemy.AddBuff(15000002);
+            Assert.Equal((int)(def * (1f + Data.GetBuff(15000002).def_factor)), enemy.defense());
+
+            // Passive 13000201: below half HP the swordsman gains 30% of its base attack, and loses it when healed.
+            int attack = hero.attack();
+            hero.ChangeHP(-hero.hp * 3 / 4);
+            Assert.Equal(attack + (int)(hero.base_attack * 0.3f), hero.attack());
+            hero.ChangeHP(hero.maxHp);
+            Assert.Equal(attack, hero.attack());
+            Leave(deck);
+        }
+
+        [Fact]
+        public void KillingEveryEnemyWinsTheLevelWhichSettlesWithThreeStars()
+        {
+            List<int> deck = StartLevel(10010001);
+            BattleHero hero = Place(10010001, 25);
+            lock (Host.Boot.Server.Logic.SyncRoot)
+                Host.Boot.Server.Logic.Profile.LevelStars.Remove(16010001);
+            // The waves run at frame pace; every enemy falls to the hero as it comes, so the wall keeps its 3 hp.
+            for (float t = 0; t < 120 && !MapFight.Instance.LocalGameStage.IsFinish; t += 0.5f)
+            {
+                foreach (GameEnemy e in MapFight.Instance.Find<GameEnemy>(e => !e._dead && e.hp > 0))
+                    e.ApplyDamage(hero, e.hp);
+                Frames.Run(0.5f);
+            }
+            Assert.Equal(12, Player.killEnemys.Values.Sum());
+
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Result") != null, 10), "no result");
+            Assert.Equal("win", (GameHost.Shown("Result") as FairyGUI.GComponent).GetController("status").selectedPage);
+            Assert.Equal(3, Host.Boot.Server.Logic.Profile.LevelStars[16010001]);
+            Assert.Equal(3, GameHost.Shown("Result/starflaglist").asList.numChildren);
+            Assert.True(Host.Ui.Click("Result/win_btnlist/quit"));
+            LevelTests.WaitForMain();
+            SaveDeck(deck);
+        }
+    }
+}
