@@ -17,7 +17,7 @@ namespace Host
         // Runs the game for some seconds between the steps of a press, drag or tap: the host's paced frames (or a test's).
         public static Action<float> Run = Program.Wait;
 
-        // The shown FairyGUI objects (names, kinds, texts, controller pages), the active UGUI texts and buttons, and the
+        // The shown FairyGUI objects (names, kinds, texts, progress values, controller pages), the active UGUI texts and buttons, and the
         // audio sources playing at a volume above 0 (clip, volume, loop).
         public static string Screen()
         {
@@ -47,6 +47,8 @@ namespace Host
             string text = obj is GTextField field ? field.shownText : obj.text;
             if (!string.IsNullOrEmpty(text))
                 sb.Append(" \"").Append(text).Append('"');
+            if (obj is GProgressBar bar)
+                sb.Append(" value=").Append(bar.value.ToString("0.#", CultureInfo.InvariantCulture));
             if (obj is GComponent com)
             {
                 foreach (Controller c in com.Controllers)
