@@ -145,6 +145,9 @@ namespace Host
             Vector2 touch = Stage.inst.GetTouchPosition(0);
             Vector2 from = new Vector2(touch.x, UnityEngine.Screen.height - touch.y);
             Input.SetMouse(from, true);
+            // Input takes one queued mouse state a frame: the press lands first, so each step's move is Unity's mouse
+            // position in the frame its touch move is dispatched.
+            Run(1f / 60f);
             const int Steps = 10;
             for (int i = 1; i <= Steps; i++)
             {
