@@ -11,10 +11,11 @@ namespace Game.Tests
     public class FightTests
     {
         // Logs in, starts level 1-1 from its model as the level info's fight button does and waits
-        // for its first enemy.
+        // for its first enemy. 1-1 has a star first: without one it is the guide level (GuideTests).
         static MapFight StartLevel()
         {
             GameHost.LogIn();
+            LevelTests.Clear(16010001, 1);
             PresenterMgr.Instance.GetPresenter<LevelPresent>("level").GetModel<LevelModel>().C2S_DungeonStart(16010001, 0, false);
             Assert.True(GameHost.RunUntil(() => MapFight.Instance != null && MapFight.Instance.Find<GameEnemy>().Count > 0, 20), "no enemy came");
             return MapFight.Instance;

@@ -27,7 +27,7 @@ namespace Game.Tests
             get { return Host.Boot.Server.Logic.Profile; }
         }
 
-        static void Clear(int level, int star)
+        internal static void Clear(int level, int star)
         {
             if (Level.GetLevelStar(level) >= star)
                 return;
