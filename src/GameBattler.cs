@@ -1087,6 +1087,9 @@ public abstract class GameBattler : GameActor
             headBar.OnDestroy();
             headBar = null;
         }
+        // A battler destroyed before a fight view opened (the skill editor's have none) stops
+        // waiting for it, or the next fight's view would give it a head bar.
+        MessageCenter.RemoveMsgListener("fight", OnLoadFightPackageCompleted);
         mapData = null;
         RemoveAllEffect();
         base.OnDestroy();
