@@ -1,5 +1,7 @@
 // Stand-in for FairyGUI.Controller (FairyGUI): a named set of pages of a component that keeps its selected page;
-// buttons tied to it (their "controller"/"page" in the package) follow the selection.
+// buttons tied to it (their "controller"/"page" in the package) follow the selection, and a page's action (its
+// "actions" in the package: { "page": "challenge", "play": "<transition>" }) plays the owner's transition when the page
+// is selected.
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 
@@ -9,6 +11,7 @@ namespace FairyGUI
     {
         readonly GComponent m_Owner;
         readonly List<string> m_Pages = new List<string>();
+        readonly Dictionary<string, string> m_PlayOnPage = new Dictionary<string, string>();
         int m_SelectedIndex;
 
         internal Controller(GComponent owner, JObject j)
@@ -19,6 +22,11 @@ namespace FairyGUI
             {
                 foreach (JToken p in pages)
                     m_Pages.Add((string)p);
+            }
+            if (j["actions"] is JArray actions)
+            {
+                foreach (JToken a in actions)
+                    m_PlayOnPage[(string)a["page"]] = (string)a["play"];
             }
             m_SelectedIndex = m_Pages.Count > 0 ? (int?)j["selected"] ?? 0 : -1;
         }
@@ -51,6 +59,8 @@ namespace FairyGUI
                 if (c is GButton b && b.m_RelatedController == name)
                     b.selected = b.m_RelatedPage == selectedPage;
             }
+            if (selectedPage != null && m_PlayOnPage.TryGetValue(selectedPage, out string transition))
+                m_Owner.GetTransition(transition).Play();
         }
 
         internal void SetSelectedPage(string page)

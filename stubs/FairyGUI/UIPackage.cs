@@ -3,7 +3,8 @@
 //   { "name": "Common",
 //     "components": { "<Name>": { "kind": "component" | "button" | "progress" (default "component"), "size": [w, h],
 //         "opaque": true (empty parts catch touches), "userData": "...", "text": "...",
-//         "controllers": [ { "name": "status", "pages": ["up", "down"], "selected": 0 } ],
+//         "controllers": [ { "name": "status", "pages": ["up", "down"], "selected": 0,
+//                            "actions": [ { "page": "down", "play": "t0" } ] } ],
 //         "transitions": [ { "name": "t0", "length": 0.5, "labels": { "finish": 0.4 } } ],
 //         "children": [ <child>, ... ] } } }
 //   <child>: { "name": "n1", "kind": "component" | "button" | "text" | "label" | "richtext" | "loader" | "list" |
