@@ -1087,8 +1087,8 @@ public abstract class GameBattler : GameActor
             headBar.OnDestroy();
             headBar = null;
         }
-        // A battler gone before the fight package loaded (the skill editor's) no longer waits to
-        // make its head bar.
+        // A battler destroyed before a fight view opened (the skill editor's have none) stops
+        // waiting for it, or the next fight's view would give it a head bar.
         MessageCenter.RemoveMsgListener("fight", OnLoadFightPackageCompleted);
         mapData = null;
         RemoveAllEffect();

@@ -6,20 +6,22 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // The player's side of level 1-1 (see FightTests). The first deck is saved with the cards a test plays, so the hand
-    // holds exactly those cards, and is put back at the end.
+    // The player's side of level 1-2, or of 1-1 replayed (its guide's fixed hand is the swordsman, archer and mage of the
+    // deck), on the 5 x 10 formation of FightTests; 1-1 has a star first. The first deck is saved with the cards a test
+    // plays, so the hand holds exactly those cards, and is put back at the end.
     public class FightPlayerTests
     {
         static TeamModel Team => PresenterMgr.Instance.GetPresenter<TeamPresent>("team").GetModel<TeamModel>();
 
         static BattlePlayer Player => MapFight.Instance.localPlayer;
 
-        static List<int> StartLevel(params int[] cards)
+        static List<int> StartLevel(int level, params int[] cards)
         {
             GameHost.LogIn();
+            LevelTests.Clear(16010001, 1);
             List<int> before = new List<int>(Team.GetDeck(1).card_list);
             SaveDeck(cards);
-            PresenterMgr.Instance.GetPresenter<LevelPresent>("level").GetModel<LevelModel>().C2S_DungeonStart(16010001, 0, false);
+            PresenterMgr.Instance.GetPresenter<LevelPresent>("level").GetModel<LevelModel>().C2S_DungeonStart(level, 0, false);
             Assert.True(GameHost.RunUntil(() => MapFight.Instance != null && MapFight.Instance.Find<GameEnemy>().Count > 0, 20), "no enemy came");
             return before;
         }
@@ -59,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void DraggingACardOntoATilePlacesItsTroopInItsShapeForItsCost()
         {
-            List<int> deck = StartLevel(10010004);
+            List<int> deck = StartLevel(16010002, 10010004);
             int spent = 0, last = Player.Cost;
             BattlePlayer.CostChange count = c => { spent += c < last ? last - c : 0; last = c; };
             Player.onCostChange += count;
@@ -78,7 +80,7 @@ namespace Game.Tests
         [Fact]
         public void TheSameCardStarsAHeroUpAndItsSkillHitsAnEnemy()
         {
-            List<int> deck = StartLevel(10010001);
+            List<int> deck = StartLevel(16010002, 10010001);
             BattleHero hero = Place(10010001, 25);
             // Once the card is back in the hand (its slot's arrival done) the battle menu would offer the star-up too.
             Assert.True(GameHost.RunUntil(() => ((FightView)PresenterMgr.Instance.GetView("fight")).IsCanStarLv(hero), 10));
@@ -100,7 +102,7 @@ namespace Game.Tests
         [Fact]
         public void ASkillCardStunsABuffLowersDefenceAndLowHpRaisesTheSwordsmansAttack()
         {
-            List<int> deck = StartLevel(10010001, 10020001);
+            List<int> deck = StartLevel(16010002, 10010001, 10020001);
             BattleHero hero = Place(10010001, 25);
 
             GameEnemy enemy = null;
@@ -128,10 +130,10 @@ namespace Game.Tests
         [Fact]
         public void KillingEveryEnemyWinsTheLevelWhichSettlesWithThreeStars()
         {
-            List<int> deck = StartLevel(10010001);
+            List<int> deck = StartLevel(16010001, 10010001);
             BattleHero hero = Place(10010001, 25);
             lock (Host.Boot.Server.Logic.SyncRoot)
-                Host.Boot.Server.Logic.Profile.LevelStars.Remove(16010001);
+                Host.Boot.Server.Logic.Profile.LevelStars[16010001] = 1;
             // The waves run at frame pace; every enemy falls to the hero as it comes, so the wall keeps its 3 hp.
             for (float t = 0; t < 120 && !MapFight.Instance.LocalGameStage.IsFinish; t += 0.5f)
             {
@@ -144,7 +146,7 @@ namespace Game.Tests
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Result") != null, 10), "no result");
             Assert.Equal("win", (GameHost.Shown("Result") as FairyGUI.GComponent).GetController("status").selectedPage);
             Assert.Equal(3, Host.Boot.Server.Logic.Profile.LevelStars[16010001]);
-            Assert.Equal(3, GameHost.Shown("Result/starflaglist").asList.numChildren);
+            Assert.Equal(3, GameHost.Shown("Result/starflaglist").asCom._children.Count(c => c.asCom.GetController("status").selectedPage == "on"));
             Assert.True(Host.Ui.Click("Result/win_btnlist/quit"));
             LevelTests.WaitForMain();
             SaveDeck(deck);
