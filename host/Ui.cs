@@ -201,8 +201,8 @@ namespace Host
             if (map == null || Camera.main == null)
                 return null;
             MapFight fight = map as MapFight;
-            MapData data = fight != null && fight.localPlayer != null ? map.mapDatas[fight.localPlayer.teamId] : map.mapDatas.FirstOrDefault(d => d != null);
-            MapTileHolder tile = data != null && index >= 0 ? data.GetHolder(index) : null;
+            MapData data = fight != null && fight.localPlayer != null ? map.mapDatas.ElementAtOrDefault(fight.localPlayer.teamId) : map.mapDatas.FirstOrDefault(d => d != null);
+            MapTileHolder tile = data != null && index >= 0 && index < data.holders.Count ? data.GetHolder(index) : null;
             if (tile == null)
                 return null;
             Vector3 p = Camera.main.WorldToScreenPoint(tile.transform.position);
