@@ -33,7 +33,7 @@ namespace GameServer
             Pushes.Add(new KeyValuePair<short, byte[]>((short)id, Serialize(message)));
         }
 
-        static byte[] Serialize(object message)
+        public static byte[] Serialize(object message)
         {
             if (message == null)
             {

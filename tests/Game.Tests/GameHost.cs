@@ -51,18 +51,9 @@ namespace Game.Tests
         static void FinishGuideGroups()
         {
             GameServer.GameLogic logic = Host.Boot.Server.Logic;
-            logic.Handle(GameServer.GameLogic.Login, Body(new pbLoginReq { account = "tests" }));
+            logic.Handle(GameServer.GameLogic.Login, GameServer.Reply.Serialize(new pbLoginReq { account = "tests" }));
             foreach (config_guide step in Data.Guides.Values)
-                logic.Handle(GameServer.GameLogic.GuideGroup, Body(new pbGuideGroupReq { group_id = step.group_id, status = GuideModel.GroupFinish }));
-        }
-
-        static byte[] Body(object message)
-        {
-            using (MemoryStream ms = new MemoryStream())
-            {
-                ProtoBuf.Serializer.NonGeneric.Serialize(ms, message);
-                return ms.ToArray();
-            }
+                logic.Handle(GameServer.GameLogic.GuideGroup, GameServer.Reply.Serialize(new pbGuideGroupReq { group_id = step.group_id, status = GuideModel.GroupFinish }));
         }
 
         // Runs frames until the condition holds or the time runs out.
