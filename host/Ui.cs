@@ -1,6 +1,7 @@
 // The host's view of the game's screens: the shown FairyGUI tree, UGUI texts, IMGUI buttons and the audio playing as
 // text; clicks (FairyGUI objects and UGUI buttons), long presses and drags by path, taps on the fight's tiles, and
-// messages sent to objects as Android's UnitySendMessage does.
+// messages sent to objects as Android's UnitySendMessage does. An exception that a dispatched click or message throws is
+// logged and the command goes on, as Unity does.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -100,7 +101,14 @@ namespace Host
                 .Select(o => o.GetComponent<Button>()).FirstOrDefault(b => b != null && b.isActiveAndEnabled);
             if (button != null)
             {
-                button.onClick.Invoke();
+                try
+                {
+                    button.onClick.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
                 return true;
             }
             if (obj == null)
@@ -222,7 +230,14 @@ namespace Host
                     var m = mb.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(string) }, null);
                     if (m != null)
                     {
-                        m.Invoke(mb, new object[] { arg });
+                        try
+                        {
+                            m.Invoke(mb, new object[] { arg });
+                        }
+                        catch (System.Reflection.TargetInvocationException e)
+                        {
+                            Debug.LogException(e.InnerException);
+                        }
                         sent = true;
                     }
                 }

@@ -1972,8 +1972,7 @@ public abstract class GameBattler : GameActor
             _time += deltaTime;
             if (_time >= born_ani_time)
             {
-                if (_owner is BattleHero)
-                  _owner.ChangeState(EState.Idle);
+                _owner.ChangeState(EState.Idle);
             }
         }
 

@@ -95,16 +95,24 @@ namespace FairyGUI
             m_Callbacks.Add(callback);
         }
 
-        // Calls every listener with one context; returns whether a listener prevented the default action.
+        // Calls every listener with one context; returns whether a listener prevented the default action. A listener's
+        // exception is logged and the dispatch goes on, as Unity does with an exception in its loop's callbacks.
         internal bool Invoke(object data, InputEvent input)
         {
             var context = new EventContext { sender = m_Owner, data = data, inputEvent = input };
             foreach (Delegate d in m_Callbacks.ToArray())
             {
-                if (d is EventCallback0 c0)
-                    c0();
-                else
-                    ((EventCallback1)d)(context);
+                try
+                {
+                    if (d is EventCallback0 c0)
+                        c0();
+                    else
+                        ((EventCallback1)d)(context);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
             }
             return context.isDefaultPrevented;
         }

@@ -128,6 +128,33 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ARangedEnemyBornInReachOfAHeroFightsAndTheLevelEnds()
+        {
+            List<int> deck = StartLevel(16010002, 10010001);
+            BattleHero hero = Place(10010001, 12);
+            // The ranged enemy (attack range 2) is born at (1, 0), in reach of the swordsman on (1, 2), as a trigger's
+            // create-enemy action spawns it; its AI tries the attack before the walk.
+            List<GameEnemy> before = MapFight.Instance.Find<GameEnemy>();
+            CreateEnemyExec create = new CreateEnemyExec();
+            create.init(MapFight.Instance.LocalGameStage, new[] { "11009002,1,10" });
+            create.exec();
+            GameEnemy ranged = MapFight.Instance.FindOne<GameEnemy>(e => !before.Contains(e));
+
+            // The waves' enemies fall as they come: only the ranged one can keep the level from ending.
+            for (float t = 0; t < 120 && !MapFight.Instance.LocalGameStage.IsFinish; t += 0.5f)
+            {
+                foreach (GameEnemy e in MapFight.Instance.Find<GameEnemy>(e => e != ranged && !e._dead && e.hp > 0))
+                    e.ApplyDamage(hero, e.hp);
+                Frames.Run(0.5f);
+            }
+            Assert.True(MapFight.Instance.LocalGameStage.IsFinish, "the ranged enemy stayed in its birth: the level did not end");
+            Assert.True(GameHost.RunUntil(() => GameHost.Shown("Result") != null, 10), "no result");
+            Assert.True(Host.Ui.Click("Result/win_btnlist/quit"));
+            LevelTests.WaitForMain();
+            SaveDeck(deck);
+        }
+
+        [Fact]
         public void KillingEveryEnemyWinsTheLevelWhichSettlesWithThreeStars()
         {
             List<int> deck = StartLevel(16010001, 10010001);
