@@ -130,7 +130,7 @@ namespace Game.Tests
         [Fact]
         public void ARangedEnemyBornInReachOfAHeroFightsAndTheLevelEnds()
         {
-            List<int> deck = StartLevel(16010002, 10010001);
+            List<int> deck = StartLevel(16010001, 10010001);
             BattleHero hero = Place(10010001, 12);
             // The ranged enemy (attack range 2) is born at (1, 0), in reach of the swordsman on (1, 2), as a trigger's
             // create-enemy action spawns it; its AI tries the attack before the walk.
