@@ -136,7 +136,7 @@ namespace Game.Tests
             {
                 cleared = new SortedDictionary<int, int>(Profile.LevelStars);
                 Profile.LevelStars.Clear();
-                Profile.IdleTakeTs = TimeManager.Instance.ServerTimeStamp - 150;
+                Profile.IdleTakeTs = Host.Boot.Server.Logic.Clock() - 150;
             }
             Assert.True(Host.Ui.Click("Level/btn_offline"));
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine/rewardlist/0") != null, 5));
@@ -147,7 +147,7 @@ namespace Game.Tests
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine") == null, 2));
 
             lock (Host.Boot.Server.Logic.SyncRoot)
-                Profile.IdleTakeTs = TimeManager.Instance.ServerTimeStamp - 630;
+                Profile.IdleTakeTs = Host.Boot.Server.Logic.Clock() - 630;
             Assert.True(Host.Ui.Click("Level/btn_offline"));
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("LevelOffLine/rewardlist/0/propnum01") != null
                 && GameHost.Shown("LevelOffLine/rewardlist/0/propnum01").text != twoMinutes.ToString(), 5));
