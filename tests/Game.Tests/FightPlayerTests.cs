@@ -58,6 +58,18 @@ namespace Game.Tests
             return Player.GetHero(tile);
         }
 
+        // The waves run at frame pace, for two minutes at most or until the level ends; each living enemy but the spared one
+        // falls to the hero as it comes.
+        static void FellEnemiesUntilTheEnd(BattleHero hero, GameEnemy spared = null)
+        {
+            for (float t = 0; t < 120 && !MapFight.Instance.LocalGameStage.IsFinish; t += 0.5f)
+            {
+                foreach (GameEnemy e in MapFight.Instance.Find<GameEnemy>(e => e != spared && !e._dead && e.hp > 0))
+                    e.ApplyDamage(hero, e.hp);
+                Frames.Run(0.5f);
+            }
+        }
+
         [Fact]
         public void DraggingACardOntoATilePlacesItsTroopInItsShapeForItsCost()
         {
@@ -141,12 +153,7 @@ namespace Game.Tests
             GameEnemy ranged = MapFight.Instance.FindOne<GameEnemy>(e => !before.Contains(e));
 
             // The waves' enemies fall as they come: only the ranged one can keep the level from ending.
-            for (float t = 0; t < 120 && !MapFight.Instance.LocalGameStage.IsFinish; t += 0.5f)
-            {
-                foreach (GameEnemy e in MapFight.Instance.Find<GameEnemy>(e => e != ranged && !e._dead && e.hp > 0))
-                    e.ApplyDamage(hero, e.hp);
-                Frames.Run(0.5f);
-            }
+            FellEnemiesUntilTheEnd(hero, ranged);
             Assert.True(MapFight.Instance.LocalGameStage.IsFinish, "the ranged enemy stayed in its birth: the level did not end");
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Result") != null, 10), "no result");
             Assert.True(Host.Ui.Click("Result/win_btnlist/quit"));
@@ -161,13 +168,8 @@ namespace Game.Tests
             BattleHero hero = Place(10010001, 25);
             lock (Host.Boot.Server.Logic.SyncRoot)
                 Host.Boot.Server.Logic.Profile.LevelStars[16010001] = 1;
-            // The waves run at frame pace; every enemy falls to the hero as it comes, so the wall keeps its 3 hp.
-            for (float t = 0; t < 120 && !MapFight.Instance.LocalGameStage.IsFinish; t += 0.5f)
-            {
-                foreach (GameEnemy e in MapFight.Instance.Find<GameEnemy>(e => !e._dead && e.hp > 0))
-                    e.ApplyDamage(hero, e.hp);
-                Frames.Run(0.5f);
-            }
+            // Every enemy falls to the hero as it comes, so the wall keeps its 3 hp.
+            FellEnemiesUntilTheEnd(hero);
             Assert.Equal(12, Player.killEnemys.Values.Sum());
 
             Assert.True(GameHost.RunUntil(() => GameHost.Shown("Result") != null, 10), "no result");
