@@ -46,7 +46,7 @@ namespace ALRILIN
                 {
                     // Every item is followed by a tab; the last tab is removed below, so three
                     // items give "a\tb\tc".
-                    str += obj.ToString() + "\t";
+                    str += obj + "\t";
                 }
                 // Guards the empty call, where str stays empty and Remove(-1) would throw.
                 if (str.Length > 0)
