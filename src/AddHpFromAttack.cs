@@ -10,6 +10,11 @@ public class AddHpFromAttack: PEffect {
         owner.onAttack += OnAttack;
     }
 
+    public override void Release() {
+        owner.onAttack -= OnAttack;
+        base.Release();
+    }
+
 
     public void OnAttack(GameBattler battler, int dmg) {
         var hp = (int)(dmg * ratio);
