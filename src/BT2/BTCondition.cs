@@ -273,7 +273,7 @@ namespace BT2
         public bool judgeBlock = true;
         protected override EResult OnExec(float deltaTime)
         {
-            if (userData.HasPath())
+            if (!userData.HasPath())
             {
                 return EResult.Fail;
             }
