@@ -176,7 +176,10 @@ public abstract class BaseView
                         var assetItem = GoUtils.AddMissingComponent<ViewAssetItem>(FGUIComp.displayObject.gameObject);
                         assetItem.View = this;
                     }
-                    State = ViewState.Open;
+                    if (State == ViewState.Openning)
+                    {
+                        State = ViewState.Open;
+                    }
                     _isInit = false;
                     GameManager.Instance.StartCoroutine(OnOpenComplete());
                 });
@@ -229,7 +232,10 @@ public abstract class BaseView
                     if (FGUIComp != null)
                     {
                         FGUIComp.fairyBatching = true;
-                        GRoot.inst.AddChild(FGUIComp);
+                        if (State == ViewState.Openning)
+                        {
+                            GRoot.inst.AddChild(FGUIComp);
+                        }
                         if (Table.full_screen == true)
                         {
                             FGUIComp.MakeFullScreen();
@@ -237,7 +243,10 @@ public abstract class BaseView
                         var assetItem = GoUtils.AddMissingComponent<ViewAssetItem>(FGUIComp.displayObject.gameObject);
                         assetItem.View = this;
                     }
-                    State = ViewState.Open;
+                    if (State == ViewState.Openning)
+                    {
+                        State = ViewState.Open;
+                    }
                     _isInit = false;
                     GameManager.Instance.StartCoroutine(OnOpenComplete());
                 });
@@ -303,6 +312,10 @@ public abstract class BaseView
         // Waiting a frame lets a Close, Hide or Destroy issued meanwhile take effect. The
         // component is added first, then State is checked and the component taken down again.
         yield return new WaitForEndOfFrame();
+        if (FGUIComp == null)
+        {
+            yield break;
+        }
         FGUIComp.sortingOrder = Table.layer;
         ShowMask();
         GRoot.inst.AddChild(FGUIComp);
@@ -420,7 +433,7 @@ public abstract class BaseView
         FGUIComp = null;
 
         // The Common package holds the shared mask and background, so it is never unloaded here.
-        if (Table.package != "Common")
+        if (Table.package != "Common" && Package != null)
         {
             ResMgr.Instance.RemoveUIPackage(Package.name);
         }
