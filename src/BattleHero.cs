@@ -520,7 +520,7 @@ public class BattleHero : GameBattler
                     int new_y = this.TilePos.y;
                     map.SetTileWalkable(new_x, new_y, false);
                     map.SetHolderHeroId(new_x, new_y, _data.id , player);
-                    if (i != 0)
+                    if (i != (occupy - 1) / 2)
                     {
                         this.extraTiles.Add(new Point(new_x, new_y));
                     }
@@ -537,8 +537,7 @@ public class BattleHero : GameBattler
             else
             {
                 var occupy = troops.Occupy;
-                // (Occupy-1)/2 is integer division, so for occupy 2 the y offset is 0.
-                transform.position = new Vector3(tilePos.x, transform.position.y + (troops.Occupy - 1) / 2, tilePos.z) +
+                transform.position = new Vector3(tilePos.x, transform.position.y, tilePos.z) +
                                      new Vector3(0, 0, 0.5f * (troops.Occupy - 1));
                 for (int i = 0; i < occupy; i++)
                 {
@@ -548,7 +547,7 @@ public class BattleHero : GameBattler
                     int new_y = this.TilePos.y - i + (occupy - 1) / 2;
                     map.SetTileWalkable(new_x, new_y, false);
                     map.SetHolderHeroId(new_x, new_y, _data.id , player);
-                    if (i != 0)
+                    if (i != (occupy - 1) / 2)
                     {
                         this.extraTiles.Add(new Point(new_x, new_y));
                     }
