@@ -105,7 +105,7 @@ public class BattleMachine : GameActor
     /// </summary>
     public virtual void ChangeHp(int delta)
     {
-        if (delta == 0)
+        if (delta == 0 || hp <= 0)
         {
             return;
         }
