@@ -385,7 +385,7 @@ public class RandomManager
         }
         else
         {
-            _seed = DateTime.UtcNow.Ticks;
+            _seed = DateTime.UtcNow.Ticks % m;
             oldValue = _seed;
         }
     }
@@ -395,7 +395,7 @@ public class RandomManager
         if (_seed < 0)
             Seed();
         // oldValue * a must stay within long: any seed below m keeps the product near 2^46. A
-        // large tick seed only feeds the first step, and after it every value is below m.
+        // tick seed is reduced below m first, and after each step every value is below m.
         newValue = (oldValue * a + c) % m;
         oldValue = newValue;
         return oldValue;
@@ -517,12 +517,12 @@ public class TimeLine
     }
 
     /// <summary>
-    /// Accepts speeds from 0 to 32. Every stored scale is multiplied by the ratio of the new to the
+    /// Accepts speeds above 0 up to 32. Every stored scale is multiplied by the ratio of the new to the
     /// old base speed, e.g. going from 1 to 2 doubles a 0.5 slow-motion scale to 1.
     /// </summary>
     public static void SpeedUp(float speed)
     {
-        if (speed > 32f || speed < 0)
+        if (speed > 32f || speed <= 0)
             return;
         LockstepManager.CurrFrameLength = LockstepManager.FrameLength / speed;
         float ratio = speed / _baseSpeed;
