@@ -82,6 +82,9 @@ public class BattleProjectile : GameActor
             return;
 
         Vector3 moveDis = bulletDir * _config_data.speed * deltaTime;
+        Vector3 toTarget = new Vector3(bulletTarget.x - position.x, 0, bulletTarget.z - position.z);
+        if (new Vector3(moveDis.x, 0, moveDis.z).sqrMagnitude >= toTarget.sqrMagnitude)
+            moveDis = toTarget;
         position += moveDis;
         // The hit test ignores height and uses a 0.25 radius. Once inside it, the projectile
         // stops, deals damage, spawns the explosion and destroys itself in that same tick.

@@ -59,6 +59,11 @@ namespace UnityEngine
             get { return (float)Math.Sqrt(x * x + y * y + z * z); }
         }
 
+        public float sqrMagnitude
+        {
+            get { return x * x + y * y + z * z; }
+        }
+
         // Unit vector in the same direction, or zero for a (near) zero vector, as in Unity.
         public Vector3 normalized
         {
