@@ -52,8 +52,8 @@ public class Buff {
 		}
 		if (data.class_type != null && data.class_type.Length > 0) {
 			functions = new Function[data.class_type.Length];
-			// Any failure while building the functions is only logged, so the buff stays with a
-			// partly filled functions array.
+			// Any failure while building the functions is only logged, so the buff keeps only the
+			// functions that were fully built.
 			try{
                 List<object> args = null;
                 if(!string.IsNullOrEmpty(data.args))
@@ -63,23 +63,25 @@ public class Buff {
                     args = fastJSON.JSON.ToObject<List<object>>(data.args);
                 }
                 for (var i = 0; i < data.class_type.Length; ++i) {
-					functions[i] = Activator.CreateInstance(Type.GetType(data.class_type[i])) as Function;
-					functions[i].buff = this;
+					var function = Activator.CreateInstance(Type.GetType(data.class_type[i])) as Function;
+					function.buff = this;
 					if (data.update_interval != null && data.update_interval.Length > 0) {
 						// When update_interval has fewer entries than class_type, the last
 						// interval is reused for the rest.
-						functions[i].update_interval = i < data.update_interval.Length ? data.update_interval[i] : data.update_interval[data.update_interval.Length - 1];
+						function.update_interval = i < data.update_interval.Length ? data.update_interval[i] : data.update_interval[data.update_interval.Length - 1];
 					} else {
-						functions[i].update_interval = 0;
+						function.update_interval = 0;
 					}
                     if(args == null){
-                        functions[i].on_add(null);
+                        function.on_add(null);
                     }else{
-                        functions[i].on_add(args[i]);
+                        function.on_add(args[i]);
                     }
+                    functions[i] = function;
 				}
 			}catch(Exception e){
                 Debug.LogError(e.ToString());
+                functions = Array.FindAll(functions, f => f != null);
 			}
 		}
 	}
@@ -351,9 +353,9 @@ public class Buff_ChangeHP : Buff.Function {
 	private class Args {
 		public int hp;
 		/// <summary>
-		/// hpratio is an int, so only whole multiples apply: 1 doubles hp and -1 sets it to zero.
+		/// hpratio is a fraction of current hp: 1 doubles hp and -1 sets it to zero.
 		/// </summary>
-		public int hpratio;
+		public float hpratio;
 	}
 }
 //-----------------------------------------------------------------
