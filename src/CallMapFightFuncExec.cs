@@ -20,7 +20,7 @@ public class CallMapFightFuncExec : IExec
         {
             func = param[0];
         }
-        paramer = new object[param.Length - 1];
+        paramer = new object[Math.Max(0, param.Length - 1)];
         for (int i = 1; i < param.Length; i++)
         {
             paramer[i - 1] = param[i];
