@@ -147,11 +147,11 @@ public class CardGroupModel : IModel
                 //有变化
                 if (card.lv != null)
                 {
-                    // Assumes the stored lv has a value; the level-change hook fires only on a
+                    // A stored lv without a value counts as the default level; the level-change hook fires only on a
                     // real change, e.g. 3 to 4, not on a repeat of 4.
-                    if (CardList.card_list[i].lv.Value != card.lv.Value)
+                    if (CardList.card_list[i].lv.GetValueOrDefault() != card.lv.Value)
                     {
-                        Singleton<TGInterface>.Instance.UpgradeCard(card.id.Value, CardList.card_list[i].lv.Value, card.lv.Value);
+                        Singleton<TGInterface>.Instance.UpgradeCard(card.id.Value, CardList.card_list[i].lv.GetValueOrDefault(), card.lv.Value);
                     }
                     CardList.card_list[i].lv = card.lv;
                 }
