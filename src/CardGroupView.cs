@@ -259,13 +259,17 @@ public class CardGroupView : BaseView
 		    hasOne.value = 0;
 	    }
 
+	    bool firstRender = item.data == null;
 	    item.data = org;
-	    // Rows are recycled, so each render adds another click handler and another long-press
-	    // gesture to the same button.
-	    item.onClick.Add(OnItemClick);
-	    // once makes the gesture fire a single time per press, after 0.5 seconds.
-	    var press = new LongPressGesture(item) {once = true, trigger = 0.5f};
-	    press.onAction.Add(OnLongPress);
+	    // Rows are recycled, so the click handler and the long-press gesture are added only on a
+	    // row's first render.
+	    if (firstRender)
+	    {
+		    item.onClick.Add(OnItemClick);
+		    // once makes the gesture fire a single time per press, after 0.5 seconds.
+		    var press = new LongPressGesture(item) {once = true, trigger = 0.5f};
+		    press.onAction.Add(OnLongPress);
+	    }
     }
     
     private void OnItemClick(EventContext context)
