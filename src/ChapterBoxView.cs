@@ -77,6 +77,7 @@ public class ChapterBoxView : BaseView {
         if (canGetIndex != 2) {
             // Rows are rendered again after each claim, so a click handler is added again every
             // time.
+            groupBox.GetChild("btn_get").touchable = true;
             groupBox.GetChild("btn_get").onClick.Add(this.ClickGetBoxReward);
         }else {
             groupBox.GetChild("btn_get").touchable = false;
