@@ -51,15 +51,17 @@ public class DragUtils
         HeroAttackRangeId = areaId;
         HeroTroopsIndex = troopsId;
 
-        // Only one of SkillData or HeroData is loaded per drag. The other keeps its value from an
-        // earlier drag, which the HeroData/SkillData checks elsewhere rely on.
+        // Only one of SkillData or HeroData is loaded per drag. The other is cleared so the
+        // HeroData/SkillData checks elsewhere see only this drag's card.
         if (GameUtil.GetSubType(CardId) == DXSubType.Skill)
         {
             SkillData = Data.GetSkillUnit(CardId, CardStep);
+            HeroData = null;
         }
         else
         {
             HeroData = Data.GetCardUnit(CardId, level);
+            SkillData = null;
         }
 
         if (SelfBattleHero != null)
