@@ -337,7 +337,7 @@ public class DrawCardShowView : BaseView
     /// </summary>
     private void OnViewClose(BaseView v)
     {
-        MessageCenter.RemoveMsgListener("result", OnResultViewClose);
+        MessageCenter.RemoveMsgListener("drawcardresult", OnResultViewClose);
 
         while (GameUtil.WrapperPool.m_Stack.Count > 0)
         {
@@ -540,8 +540,8 @@ public class DrawCardShowView : BaseView
             });
         }
 
-        // Listeners and click handlers here are added on every opening, and only "result" is
-        // removed on close.
+        // Listeners and click handlers here are added on every opening, and only
+        // "drawcardresult" is removed on close.
         MessageCenter.AddMsgListener("drawcardresult", OnResultViewClose);
         _btBack = FGUIComp.GetChild("btn_get").asButton;
         _btBack.onClick.Add(OnClose);
