@@ -144,8 +144,7 @@ public partial class FightStage : GameStage
     }
     private float totalStageTime;
     /// <summary>
-    /// Stage ids missing from Data.Stages leave null slots here, and OnInit then reads wave_id from
-    /// that null.
+    /// Stage ids missing from Data.Stages leave null slots here, and OnInit skips those slots.
     /// </summary>
     public FightStage(int _id, List<BattlePlayer> p, MapData map, config_level cfg) : base(_id, p, map)
     {
@@ -189,7 +188,7 @@ public partial class FightStage : GameStage
         // for both.
         for (int i = 0; i < allStageCfg.Length; i++)
         {
-            if (Data.Waves.TryGetValue(allStageCfg[i].wave_id, out waveCfg))
+            if (allStageCfg[i] != null && Data.Waves.TryGetValue(allStageCfg[i].wave_id, out waveCfg))
             {
                 totalStageTime += waveCfg.time;
                 p = new FightStageProcess(allStageCfg[i], waveCfg, _mapData);
