@@ -22,6 +22,7 @@ public class FightStatistics : Singleton<FightStatistics>
     /// </summary>
     public void SetLevel(int type,int id,int teamid)
     {
+        fighttype = type;
         levelid = id;
         duration = 0;
         rank = 0;
