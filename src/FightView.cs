@@ -73,6 +73,8 @@ public class FightView : BaseView
 
     private bool isDraging;
 
+    private Dictionary<GComponent, LongPressGesture> cardGestures = new Dictionary<GComponent, LongPressGesture>();
+
     private List<GComponent> dmgComps;
 
     private bool fightInitSuc = false;
@@ -588,7 +590,7 @@ public class FightView : BaseView
 
                 //卡牌拖拽
 
-                heroItem.onDragStart.Add((context) =>
+                heroItem.onDragStart.Set((context) =>
                 {
                     if(battleMenuShowSuc && battleMenu.visible)
                     {
@@ -629,35 +631,40 @@ public class FightView : BaseView
 
                 });
 
-                heroItem.onTouchBegin.Add((context) =>
+                // The touch handlers are added on a slot's first fill only: Set would also take off the
+                // handlers that draggable adds to the same events.
+                if (!cardGestures.ContainsKey(heroItem))
                 {
-                    if (battleMenuShowSuc && battleMenu.visible)
+                    heroItem.onTouchBegin.Add((context) =>
                     {
-                        ShowBattleMenu(curHero);
-                    }
+                        if (battleMenuShowSuc && battleMenu.visible)
+                        {
+                            ShowBattleMenu(curHero);
+                        }
 
-                    if (!fightInitSuc)
-                    {
-                        return;
-                    }
-                    if (MapFight.Instance.isCachePause)
-                    {
-                        TipsManager.inst.ShowTipsByCode("fight_timestop_tips");
-                    }
-                });
+                        if (!fightInitSuc)
+                        {
+                            return;
+                        }
+                        if (MapFight.Instance.isCachePause)
+                        {
+                            TipsManager.inst.ShowTipsByCode("fight_timestop_tips");
+                        }
+                    });
 
-                heroItem.onTouchEnd.Add((context) =>
-                {
-                    if (!fightInitSuc)
+                    heroItem.onTouchEnd.Add((context) =>
                     {
-                        return;
-                    }
-                    isDraging = false;
-                    foreach (var cardComp in cardComps)
-                    {
-                        cardComp.touchable = true;
-                    }
-                });
+                        if (!fightInitSuc)
+                        {
+                            return;
+                        }
+                        isDraging = false;
+                        foreach (var cardComp in cardComps)
+                        {
+                            cardComp.touchable = true;
+                        }
+                    });
+                }
 
                 GLoader raceIcon = heroItem.GetChild("attribute").asLoader;
                 if (GameUtil.GetSubType(cardId) != DXSubType.Skill)
@@ -668,7 +675,13 @@ public class FightView : BaseView
                 cardFlags[ind] = 0;
                 cardIds[ind] = cardId;
 
+                LongPressGesture oldGesture;
+                if (cardGestures.TryGetValue(heroItem, out oldGesture))
+                {
+                    oldGesture.Dispose();
+                }
                 LongPressGesture g = new LongPressGesture(heroItem);
+                cardGestures[heroItem] = g;
                 g.once = true;
                 g.trigger = 0.05f;
 
@@ -859,6 +872,10 @@ public class FightView : BaseView
                             }
                         });
                     });
+                }
+                else
+                {
+                    isShowMonsterComing = false;
                 }
             });
         }

@@ -31,6 +31,14 @@ namespace FairyGUI
             host.onTouchEnd.Add(TouchEnd);
         }
 
+        // Takes the gesture off its host: a press no longer begins it.
+        public void Dispose()
+        {
+            host.onTouchBegin.Remove(TouchBegin);
+            host.onTouchEnd.Remove(TouchEnd);
+            m_Pressing = false;
+        }
+
         void TouchBegin(EventContext context)
         {
             m_Pressing = true;
