@@ -49,7 +49,7 @@ public partial class FightWave : GameWave
 
             // The next group opens once the newest one has reached its lifetime, the same test that
             // finishes it. The groups run one after another, but their end checks can overlap.
-            if (fw.curProcessIndex < fw.allGameProcess.Count)
+            if (fw.curProcessIndex >= 0 && fw.curProcessIndex < fw.allGameProcess.Count)
             {
                 fwp = fw.allGameProcess[fw.curProcessIndex] as FightWaveProcess;
                 if (fwp.ExitTime >= fwp.LifeTime)
