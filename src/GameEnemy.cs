@@ -270,7 +270,7 @@ public class GameEnemy : GameBattler
 
     public override void OnDestroy()
     {
-        data.actionOnTriggerEnter -= OnTriggerEnter;
+        if (data != null) data.actionOnTriggerEnter -= OnTriggerEnter;
         mapData.pathFinding.onPathChange -= OnMapChange;
         stage.RemoveEnemy(this);
         // The model goes back to the pool named by the id, the one LoadModel takes it from.
