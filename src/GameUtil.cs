@@ -232,6 +232,9 @@ public class GameUtil {
 	}
 
 	static List<int> arr2List(int[][] value,List<int> list) {
+		if(value == null || value.Length == 0) {
+			list.Add(0);
+		}
 		if(value!= null && value.Length!= 0) {
 			list.Add(value.Length);
 			for(int j = 0 ; j < value.Length ;j++) {
@@ -628,7 +631,7 @@ public class GameUtil {
 			// same sortingOrder.
 			Renderer[] render = _eff.GetComponentsInChildren<Renderer>(true);
 			for(int i = 0 ; i < render.Length ;i++){
-                render[i].sortingLayerName = _sortingLayer.ToString();
+                render[i].sortingLayerName = _sortingLayer.name;
 				render[i].sortingOrder = _orderInc;
 			}
 		}

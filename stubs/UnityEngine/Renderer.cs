@@ -64,5 +64,6 @@ namespace UnityEngine
 
     public struct SortingLayer
     {
+        public string name { get; }
     }
 }
