@@ -280,7 +280,7 @@ public class GuideManager : Singleton<GuideManager>
         // and then group status 1 and the step id are reported before it executes and focuses.
         int id = 0;
        
-        if (!allGroupGuide.TryGetValue(gid, out id))
+        if (allGroupGuide == null || !allGroupGuide.TryGetValue(gid, out id))
         {
             return false;
         }
@@ -325,8 +325,10 @@ public class GuideManager : Singleton<GuideManager>
             // the last one found.
             for (int i = 0; i < cg.next_id.Length; i++)
             {
-                if (Data.Guides.TryGetValue(cg.next_id[i], out curGuide))
+                config_guide next;
+                if (Data.Guides.TryGetValue(cg.next_id[i], out next))
                 {
+                    curGuide = next;
                     CreateAllCondition();
                     if (CheckAllCondition())
                     {
