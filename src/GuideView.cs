@@ -41,13 +41,14 @@ public class GuideView : BaseView
     private void OnViewClose(BaseView v)
     {
         // The focus is cleared on close, so a later open without FocusOnTarget falls back to shape
-        // index 0. addCom is disposed but the field is not set to null.
+        // index 0. addCom is disposed and the field is set to null.
         focusObj = null;
         focusParam = null;
         if (addCom != null)
         {
             FGUIComp.RemoveChild(addCom);
             addCom.Dispose();
+            addCom = null;
         }
     }
 
@@ -100,6 +101,7 @@ public class GuideView : BaseView
             {
                 FGUIComp.RemoveChild(addCom);
                 addCom.Dispose();
+                addCom = null;
             }
             return;
         }
