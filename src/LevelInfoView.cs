@@ -289,8 +289,8 @@ public class LevelInfoView : BaseView
         FGUIComp.GetChild("monstercontent").text = Data.GetLanguage(enemy.desc);
 
         GComponent monIcon = FGUIComp.GetChild("icon_monster04").asCom;
-        // apexIndex is used as the enemy's index into main_id_lv.
-        _present.InitEnemyOrProp(enemy, monIcon, level.main_id_lv[icon.apexIndex], true);
+        // The icon's item index in the list is used as the enemy's index into main_id_lv.
+        _present.InitEnemyOrProp(enemy, monIcon, level.main_id_lv[list.ChildIndexToItemIndex(list.GetChildIndex(icon))], true);
 
         touchStart = true;
         FGUIComp.GetController("tipsbox").SetSelectedIndex(1);

@@ -70,6 +70,11 @@ namespace FairyGUI
             _children.Insert(ClampIndex(child, _children.Count), child);
         }
 
+        public int GetChildIndex(GObject child)
+        {
+            return _children.IndexOf(child);
+        }
+
         public void SetChildIndex(GObject child, int index)
         {
             if (!_children.Remove(child))

@@ -90,10 +90,13 @@ namespace FairyGUI
             Layout();
             for (int i = 0; i < _children.Count; i++)
             {
-                int index = m_Virtual ? m_First + i : i;
-                _children[i].apexIndex = index;
-                itemRenderer?.Invoke(index, _children[i]);
+                itemRenderer?.Invoke(ChildIndexToItemIndex(i), _children[i]);
             }
+        }
+
+        public int ChildIndexToItemIndex(int index)
+        {
+            return m_Virtual ? m_First + index : index;
         }
 
         GObject GetFromPool()

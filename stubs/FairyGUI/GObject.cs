@@ -1,6 +1,6 @@
 // Stand-in for FairyGUI.GObject (FairyGUI): the base of every UI object — name, data, position/size/scale/pivot,
 // visible/touchable/grayed/alpha, sortingOrder, events, coordinate conversion, drag, Dispose; plus the members of the
-// game's FairyGUI fork (baseUserData, guideParam, apexIndex).
+// game's FairyGUI fork (baseUserData, guideParam).
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -25,8 +25,6 @@ namespace FairyGUI
         public bool draggable;
         public string baseUserData;
         public List<GuideParam> guideParam;
-        // Index of the item a GList rendered into this object.
-        public int apexIndex;
 
         public GComponent parent { get; internal set; }
         internal GGroup group { get; set; }
