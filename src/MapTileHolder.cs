@@ -87,6 +87,11 @@ public class MapTileHolder : MonoBehaviour
             obj.transform.localPosition = pos;
             obj.transform.localRotation = Quaternion.Euler(ot);
             obj.transform.localScale = scale;
+            if (extraObj != null)
+            {
+                Destroy(extraObj);
+            }
+            extraObj = obj;
         }, null);
     }
 
