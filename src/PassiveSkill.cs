@@ -77,9 +77,10 @@ public class PassiveSkill {
 		for (int e = 0; e < _effects.Count; e++) {
 			_effects[e].Exec();
 		}
+        bool alreadyApplied = isActive && _data.revert == 1;
         isActive = true;
 
-        if (_data.init != 1)
+        if (_data.init != 1 && !alreadyApplied)
         {
             CalPassiveAttribute();
         }
