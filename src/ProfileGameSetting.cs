@@ -10,10 +10,12 @@ public class ProfileGameSetting
 
     /// <summary>
     /// The operators compare only MatchSubId. Equals still compares references, and a null operand
-    /// throws.
+    /// equals only null.
     /// </summary>
     public static bool operator ==(ProfileGameSetting lhs, ProfileGameSetting rhs)
     {
+        if (ReferenceEquals(lhs, rhs)) return true;
+        if (ReferenceEquals(lhs, null) || ReferenceEquals(rhs, null)) return false;
         return
             lhs.MatchSubId == rhs.MatchSubId;
             
@@ -22,7 +24,7 @@ public class ProfileGameSetting
     public static bool operator !=(ProfileGameSetting lhs, ProfileGameSetting rhs)
     {
         return
-            !(lhs.MatchSubId == rhs.MatchSubId);
+            !(lhs == rhs);
     }
 
     public override bool Equals(object obj)
