@@ -19,9 +19,10 @@ public class ResMgr : MonoBehaviour
     public static ResMgr Instance;
     /// <summary>
     /// Holds package names whose load has been started, not only finished ones, so a second request
-    /// while a load is in flight is treated as already loaded.
+    /// while a load is in flight waits for that load instead of starting another.
     /// </summary>
     HashSet<string> _loadedPkg=new HashSet<string>();
+    Dictionary<string, Action<UIPackage>> _pkgWaiting = new Dictionary<string, Action<UIPackage>>();
     List<UIPackageLoader> _pkgLoaders=new List<UIPackageLoader>();
     ObjectPool<UIPackageLoader> _pool=new ObjectPool<UIPackageLoader>(null, null);
     bool _isCommonPkgLoaded;
@@ -310,16 +311,31 @@ public class ResMgr : MonoBehaviour
 
         if (_loadedPkg.Contains(package))
         {
-            // A package whose load is still in flight can give null here, because GetByName finds
-            // it only after AddPackage has run.
-            onComplete?.Invoke(UIPackage.GetByName(package));
+            // A package whose load is still in flight gives null here, because GetByName finds
+            // it only after AddPackage has run, so the callback waits for that load.
+            UIPackage loaded = UIPackage.GetByName(package);
+            if (loaded == null && _pkgWaiting.ContainsKey(package))
+            {
+                _pkgWaiting[package] += onComplete;
+                return;
+            }
+            onComplete?.Invoke(loaded);
             return;
         }
 
         _loadedPkg.Add(package);
+        _pkgWaiting[package] = onComplete;
         loader= _pool.Get();
         _pkgLoaders.Add(loader);
-        loader.Init(package, onComplete);
+        loader.Init(package, (p) =>
+        {
+            Action<UIPackage> waiting;
+            if (_pkgWaiting.TryGetValue(package, out waiting))
+            {
+                _pkgWaiting.Remove(package);
+                waiting?.Invoke(p);
+            }
+        });
         loader.StartLoad();
     }
 
@@ -331,9 +347,11 @@ public class ResMgr : MonoBehaviour
             if(_pkgLoaders[i].PackageName== package)
             {
                 // Releases the Addressables handles before the loader returns to the pool; the
-                // loader is not taken out of _pkgLoaders.
+                // loader is then taken out of _pkgLoaders.
                 _pkgLoaders[i].Release();
                 _pool.Release(_pkgLoaders[i]);
+                _pkgLoaders.RemoveAt(i);
+                i--;
 
             }
         }
@@ -391,7 +409,15 @@ public class UIPackageLoader
         destroy = DestroyMethod.None;
         if (extention == ".bytes")
         {
-            return new TextAsset(System.Text.Encoding.UTF8.GetString(_des.Result.bytes));
+            for (int i = 0; i < _res.Result.Count; i++)
+            {
+                TextAsset t = _res.Result[i] as TextAsset;
+                if (t != null && t.name.Replace(_packageName + "_", "").Trim() == name)
+                {
+                    return t;
+                }
+            }
+            return null;
         }
 
         for (int i = 0; i < _res.Result.Count; i++)
