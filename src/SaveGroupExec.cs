@@ -7,6 +7,7 @@ public class SaveGroupExec : IExec
     {
         if (param == null)
         {
+            groupId = new int[0];
             return;
         }
         groupId = new int[param.Length];
