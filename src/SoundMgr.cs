@@ -214,6 +214,7 @@ public class SoundClip
             // A Stop that arrived before the clip loaded is applied here, once AudioSrc exists.
             if (_isStopOrStopping)
             {
+                _isStopOrStopping = false;
                 Stop();
             }
         });
@@ -223,11 +224,23 @@ public class SoundClip
     bool _isStopOrStopping=false;
     public void Stop()
     {
+        // A clip that is already stopped or fading out is not stopped a second time.
+        if (_isStopOrStopping && this.AudioSrc != null)
+        {
+            return;
+        }
         _isStopOrStopping = true;
         // Before the load finishes there is no source; the flag set above lets Play stop it later.
         if (this.AudioSrc == null)
         {
             return;
+        }
+
+        // A start still waiting on its delay is cancelled; its own release then happens here.
+        bool pending = _sequence != null && _sequence.IsActive();
+        if (pending)
+        {
+            _sequence.Kill();
         }
 
         if (Table.FadeOutTime > 0.01f)
@@ -243,7 +256,7 @@ public class SoundClip
                 // zero.
                 AudioSrc.volume = temp;
 
-                if (Table.IsLoop)
+                if (Table.IsLoop || pending)
                 {
                     AudioSrc.GetComponent<SoundAssetItem>().Release();
                 }
@@ -252,7 +265,7 @@ public class SoundClip
         else
         {
             AudioSrc.Stop();
-            if (Table.IsLoop)
+            if (Table.IsLoop || pending)
             {
                 AudioSrc.GetComponent<SoundAssetItem>().Release();
             }
@@ -646,7 +659,7 @@ public class SoundMgr : MonoBehaviour
         // An id of zero or less stops every music clip.
         if (soundId <= 0)
         {
-            for (int i = 0; i < _clips.Count; i++)
+            for (int i = _clips.Count - 1; i >= 0; i--)
             {
                 if (_clips[i].Type == SoundType.MUSIC)
                 {
@@ -685,7 +698,7 @@ public class SoundMgr : MonoBehaviour
 
     public void StopAll()
     {
-        for (int i = 0; i < _clips.Count; i++)
+        for (int i = _clips.Count - 1; i >= 0; i--)
         {
             _clips[i].Stop();
         }

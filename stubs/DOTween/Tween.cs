@@ -31,6 +31,12 @@ namespace DG.Tweening
             m_Killed = true;
         }
 
+        // DOTween's TweenExtensions.IsActive: false once the tween is killed or has completed.
+        public bool IsActive()
+        {
+            return !m_Killed;
+        }
+
         // Moves the tween to a time from its start; past its duration it completes.
         internal void Goto(float time)
         {
