@@ -62,7 +62,7 @@ public class TeamPresent : Presenter
             config_card_unit unit = Data.GetCardUnit(id, (int)card.lv);
             // A queue_id that is null or 0 falls back to the unit's first queue.
             int qid = card.queue_id.GetValueOrDefault() == 0 ? unit.queue[0] : (int)card.queue_id;
-            int troopNum = Data.GetTroopByQueue(unit.id, (int)card.lv, qid).GetTroopsPeoNum();
+            int troopNum = (Data.GetTroopByQueue(unit.id, (int)card.lv, qid) ?? Data.GetTroopByQueue(unit.id, (int)card.lv, unit.queue[0])).GetTroopsPeoNum();
             // Troop count is capped at the length of battle_cost. With 5 troops and 3 costs, index
             // 2 is used. A count of 0 would index -1.
             if (troopNum > config.battle_cost.Length)
@@ -141,7 +141,7 @@ public class TeamPresent : Presenter
 			        {
 				        config_card_unit unit = Data.GetCardUnit(config.id, (int) card.lv);
 				        int qid = card.queue_id.GetValueOrDefault() == 0 ? unit.queue[0] : (int) card.queue_id;
-				        int troopNum = Data.GetTroopByQueue(unit.id, (int) card.lv, qid).GetTroopsPeoNum();
+				        int troopNum = (Data.GetTroopByQueue(unit.id, (int) card.lv, qid) ?? Data.GetTroopByQueue(unit.id, (int) card.lv, unit.queue[0])).GetTroopsPeoNum();
 				        if (troopNum > config.battle_cost.Length)
 				        {
 					        troopNum = config.battle_cost.Length;
