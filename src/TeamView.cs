@@ -45,6 +45,7 @@ public class TeamView : BaseView
     private bool _dirty = false;
     pbCardDeckList _lastCardDectList;
     private LongPressGesture _currentGesture;
+    HashSet<GObject> _longPressHosts = new HashSet<GObject>();
     float _itemPos;
     public TeamView(string name) : base(name)
     {
@@ -144,6 +145,9 @@ public class TeamView : BaseView
             // The deck is updated before the button data moves, since UpdatePageData looks up
             // item1's card in its old slot.
             UpdatePageData(item1.Card, item2.Card);
+            int vacantIndex = _cardVacant.IndexOf(item2.Card);
+            if (vacantIndex >= 0)
+                _cardVacant[vacantIndex] = item1.Card;
             btn2.data = item1;
             btn1.data = item2;
             UpdateItem(btn1);
@@ -211,6 +215,9 @@ public class TeamView : BaseView
             ItemData item2 = btn2.data as ItemData;
 
             UpdatePageData(item2.Card, item1.Card);
+            int vacantIndex = _cardVacant.IndexOf(item1.Card);
+            if (vacantIndex >= 0)
+                _cardVacant[vacantIndex] = item2.Card;
             btn2.data = item1;
             btn1.data = item2;
             UpdateItem(btn1);
@@ -445,10 +452,13 @@ public class TeamView : BaseView
 
                     data.Card = card;
                     btn.onClick.Add(OnClickItem);
-                    var longPress = new LongPressGesture(btn);
-                    longPress.once = true;
-                    longPress.trigger = 0.5f;
-                    longPress.onAction.Add(OnLongPressAction);
+                    if (_longPressHosts.Add(btn))
+                    {
+                        var longPress = new LongPressGesture(btn);
+                        longPress.once = true;
+                        longPress.trigger = 0.5f;
+                        longPress.onAction.Add(OnLongPressAction);
+                    }
                     btn.data = data;
                 }
                 UpdateItem(btn);
@@ -486,16 +496,20 @@ public class TeamView : BaseView
         ItemData data = new ItemData();
 
         btn.data = data;
-        this._downItems.Add(btn);
+        if (!this._downItems.Contains(btn))
+            this._downItems.Add(btn);
         btn.onClick.Add(OnClickCandidateItem);
 
         pbCard card = this._cardVacant[ind];
 
         data.Card = card;
-        var longPress = new LongPressGesture(btn);
-        longPress.once = true;
-        longPress.trigger = 0.5f;
-        longPress.onAction.Add(OnLongPressAction);
+        if (_longPressHosts.Add(btn))
+        {
+            var longPress = new LongPressGesture(btn);
+            longPress.once = true;
+            longPress.trigger = 0.5f;
+            longPress.onAction.Add(OnLongPressAction);
+        }
         UpdateItem(btn);
     }
 
