@@ -232,7 +232,7 @@ namespace TinyNet
 
         public void HeartBeatTimeout()
         {
-            _heartMgr.Enable = false;
+            if (_heartMgr != null) _heartMgr.Enable = false;
             Disconnect();
             isTcpClose = true;
         }
