@@ -153,6 +153,7 @@ namespace TinyNet
         public void Update(float deltaTime)
         {
             acks.Clear();
+            AdvanceQueueTime(deltaTime);
             UpdateQueues();
         }
 
@@ -296,6 +297,16 @@ namespace TinyNet
         protected void UpdateQueues()
         {
             const float epsilon = 0.001f;
+            while (sentQueue.Count > 0 && sentQueue.Head().time > (rtt_maximum + epsilon))
+            {
+                sentQueue.PopFront();
+            }
+
+            while (ackedQueue.Count > 0 && ackedQueue.Head().time > (rtt_maximum * 2 - epsilon))
+            {
+                ackedQueue.PopFront();
+            }
+
             //超时更新缓存队列，假设与上一次连接失败，但还有消息包占用内存，则当超时时，想要将未受到ack认定的包从缓存队列中删除
             //PendingAck是专门测试签收的queue，里面存储发送但是没有进一步签收的包
             //当距离上次push不一会就过了超时时间的话，直接删除
