@@ -192,7 +192,7 @@ public class UIDragManager
                     {
                         dragUtils.DragMove(holder, rayHit.point - holder.transform.position);
                         holderIndex = holder.index;
-                        continue;
+                        break;
                     }
                     else
                     {
