@@ -96,7 +96,14 @@ namespace Game.Tests
             BattleHero hero = Place(10010001, 25);
             // Once the card is back in the hand (its slot's arrival done) the battle menu would offer the star-up too.
             Assert.True(GameHost.RunUntil(() => ((FightView)PresenterMgr.Instance.GetView("fight")).IsCanStarLv(hero), 10));
-            Assert.True(Host.Ui.Drag(Card(10010001) + " tile 25"));
+            // The refilled slot starts one drag, not one more for each fill.
+            string slot = Card(10010001);
+            int starts = 0;
+            MessageCenter.MessageDelivery started = kv => starts++;
+            MessageCenter.AddMsgListener("OnSelectBattleHero", started);
+            Assert.True(Host.Ui.Drag(slot + " tile 25"));
+            MessageCenter.RemoveMsgListener("OnSelectBattleHero", started);
+            Assert.Equal(1, starts);
             Assert.True(GameHost.RunUntil(() => hero.StartLv == 2, 3), "no star-up");
 
             // The swordsman's star-2 skill hits every enemy in range for its attack times the frame's ratio.
