@@ -183,6 +183,8 @@ namespace Game.Tests
             Assert.Equal("win", (GameHost.Shown("Result") as FairyGUI.GComponent).GetController("status").selectedPage);
             Assert.Equal(3, Host.Boot.Server.Logic.Profile.LevelStars[16010001]);
             Assert.Equal(3, GameHost.Shown("Result/starflaglist").asCom._children.Count(c => c.asCom.GetController("status").selectedPage == "on"));
+            // The fight's end reaches analytics as a level's (fight type 1).
+            Assert.Equal("1", ThinkingAnalytics.ThinkingAnalyticsAPI.Recorded.Last(c => c.Name == "fight_result").Properties["fight_type"].ToString());
             Assert.True(Host.Ui.Click("Result/win_btnlist/quit"));
             LevelTests.WaitForMain();
             SaveDeck(deck);
