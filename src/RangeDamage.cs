@@ -34,6 +34,11 @@ public class RangeDamage : PEffect
     public override void Exec() {
     }
 
+    public override void Release() {
+        owner.onUpdate -= CheckSkillDamage;
+        base.Release();
+    }
+
     public void CheckSkillDamage(GameBattler gb, float delta) {
         _currTime += delta;
         if (_currTime >= interval) {
