@@ -16,8 +16,8 @@ namespace Game.Tests
             Assert.Equal(profile.Vigor.ToString(), main.GetChildInGroup(main.GetChild("4").asGroup, "num").text);
             Assert.Equal("countdown", main.GetController("vigor_status").selectedPage);
             string before = ((GTextField)GameHost.Shown("Main/time")).shownText;
-            GameHost.RunUntil(() => false, 1.1f);
-            Assert.NotEqual(before, ((GTextField)GameHost.Shown("Main/time")).shownText);
+            // The countdown's timer and the server clock each tick once a second, in their own phases.
+            Assert.True(GameHost.RunUntil(() => ((GTextField)GameHost.Shown("Main/time")).shownText != before, 2.5f));
         }
     }
 }
