@@ -235,7 +235,7 @@ public class GameUtil {
 		if(value == null || value.Length == 0) {
 			list.Add(0);
 		}
-		if(value!= null && value.Length!= 0) {
+		else {
 			list.Add(value.Length);
 			for(int j = 0 ; j < value.Length ;j++) {
 				list.Add(value[j].Length);
