@@ -311,15 +311,14 @@ public class ResMgr : MonoBehaviour
 
         if (_loadedPkg.Contains(package))
         {
-            // A package whose load is still in flight gives null here, because GetByName finds
-            // it only after AddPackage has run, so the callback waits for that load.
-            UIPackage loaded = UIPackage.GetByName(package);
-            if (loaded == null && _pkgWaiting.ContainsKey(package))
+            // GetByName finds a package only after AddPackage has run, so while its load is in
+            // flight the callback waits for that load.
+            if (_pkgWaiting.ContainsKey(package))
             {
                 _pkgWaiting[package] += onComplete;
                 return;
             }
-            onComplete?.Invoke(loaded);
+            onComplete?.Invoke(UIPackage.GetByName(package));
             return;
         }
 
