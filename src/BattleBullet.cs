@@ -191,9 +191,8 @@ public class BattleBullet : GameActor
                 }
                 else
                 {
-                    // The exact equality with 1 may fail for float reasons, in which case only the
-                    // 0.5 unit distance check ends the flight.
-                    if (Vector3.Dot((position - bulletTarget).normalized, bulletDir.normalized) == 1f)
+                    // Past the target, the offset from it points along the flight.
+                    if (Vector3.Dot((position - bulletTarget).normalized, bulletDir.normalized) > 0f)
                     {
                         bulletMoving = false;
                         AttackEnemy(bulletTarget);
@@ -279,6 +278,11 @@ public class BattleBullet : GameActor
                             }
                         }
                     }
+                }
+                if (Mathf.Abs(position.x) >= tileMax.x || Mathf.Abs(position.z) >= tileMax.y)
+                {
+                    curTargets.Clear();
+                    DestroyButtle();
                 }
             }
         }

@@ -47,7 +47,7 @@ public class CreateHeroExec : IExec
         {
             return;
         }
-        // The hero is always created on MapFight's first map data, mapDatas[0].
-        MapFight.Instance.CreateInitHero(heroId, troopsIndex, level, holderIndex, MapFight.Instance.mapDatas[0]);
+        // The hero is created on this stage's map data.
+        MapFight.Instance.CreateInitHero(heroId, troopsIndex, level, holderIndex, stage.mapData);
     }
 }

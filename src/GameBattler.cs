@@ -2421,14 +2421,13 @@ public abstract class GameBattler : GameActor
         }
 
         /// <summary>
-        /// A zero or missing duration skips base.on_enter, so _owner stays null and the first
-        /// update fails on it.
+        /// A zero or missing duration pauses nothing, and the first update returns to Idle.
         /// </summary>
         public override void on_enter(GameBattler bt)
         {
+            base.on_enter(bt);
             if (_time > 0)
             {
-                base.on_enter(bt);
                 _owner.PauseAnimator();
             }
         }
@@ -2473,9 +2472,9 @@ public abstract class GameBattler : GameActor
 
         public override void on_enter(GameBattler bt)
         {
+            base.on_enter(bt);
             if (_time > 0)
             {
-                base.on_enter(bt);
                 bt.PlayAnimation("stun");
             }
         }

@@ -63,14 +63,14 @@ public class LevelTrigger
                     }
                 }
             }
-            if (!string.IsNullOrEmpty(trigger.execute))
+        }
+        if (!string.IsNullOrEmpty(trigger.execute))
+        {
+            var type = Type.GetType(trigger.execute);
+            _exec = Activator.CreateInstance(type) as IExec;
+            if (_exec != null)
             {
-                var type = Type.GetType(trigger.execute);
-                _exec = Activator.CreateInstance(type) as IExec;
-                if (_exec != null)
-                {
-                    _exec.init(stage, trigger.execute_param);
-                }
+                _exec.init(stage, trigger.execute_param);
             }
         }
     }

@@ -12,9 +12,9 @@ public class PEffect
 
     public virtual void CalTargets(int team)
     {
-        // team 1 targets only the owner; any other value targets the whole team list taken at this
-        // moment.
-        if (team == 1)
+        // team 1 targets the whole team list taken at this moment, as for the stat bonuses; any
+        // other value targets only the owner.
+        if (team != 1)
         {
             targets = new List<GameBattler>() { owner };
         }

@@ -147,6 +147,32 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnArrowWhoseEnemyLeavesAtTheWallFliesOffTheMapAndIsGone()
+        {
+            List<int> deck = StartLevel(16010002, 10010002);
+            BattleHero archer = Place(10010002, 25);
+            // Once the archer has shot (its arrows loaded), one more bouncing arrow of its is shot at an enemy that then reaches
+            // the wall and leaves the map: it meets no one.
+            Assert.True(GameHost.RunUntil(() => MapFight.Instance.Find<BattleBullet>().Count > 0, 10), "the archer did not shoot");
+            GameEnemy enemy = MapFight.Instance.FindOne<GameEnemy>(e => !e._dead);
+            Effect shot = new Effect();
+            shot.Init(archer, archer.GetNormalSkill());
+            shot.skill.SkillTargets.Add(enemy);
+            action_bullet_shoot fire = new action_bullet_shoot();
+            fire.init(shot, SkillData.GetSkill(shot.skill.data.id).frames.First(f => f.data is config_action_bullet_shoot));
+            List<BattleBullet> before = MapFight.Instance.Find<BattleBullet>();
+            fire.begin();
+            enemy.isDeadForWall = true;
+            enemy.Die();
+            BattleBullet arrow = null;
+            Assert.True(GameHost.RunUntil(() => (arrow = MapFight.Instance.FindOne<BattleBullet>(b => !before.Contains(b))) != null, 2), "no arrow");
+            // The map spans 5 x 10 around its middle: the arrow is gone before it is 10 away.
+            Assert.True(GameHost.RunUntil(() => arrow.isDestroyed || arrow.position.magnitude > 10, 5));
+            Assert.True(arrow.isDestroyed, "the arrow flies on past the map's edge");
+            Leave(deck);
+        }
+
+        [Fact]
         public void ARangedEnemyBornInReachOfAHeroFightsAndTheLevelEnds()
         {
             List<int> deck = StartLevel(16010001, 10010001);
