@@ -157,6 +157,8 @@ namespace Game.Tests
             GameEnemy enemy = MapFight.Instance.FindOne<GameEnemy>(e => !e._dead);
             Effect shot = new Effect();
             shot.Init(archer, archer.GetNormalSkill());
+            // The enemy is the shot's only target, so the one new bullet is that arrow.
+            shot.skill.SkillTargets.Clear();
             shot.skill.SkillTargets.Add(enemy);
             action_bullet_shoot fire = new action_bullet_shoot();
             fire.init(shot, SkillData.GetSkill(shot.skill.data.id).frames.First(f => f.data is config_action_bullet_shoot));
